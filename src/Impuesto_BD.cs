@@ -1,0 +1,105 @@
+using System;
+using System.Windows.Forms;
+using System.Data.SqlClient;
+using Util;
+
+namespace GestionRemuneraciones
+{
+    public class Impuesto_BD
+    {
+        public Boolean InsertarDatos(String desde, String hasta, String tasa, String rebaja)
+        {
+            Boolean estado = false;
+
+            SqlConnection conexion = null;
+
+            try
+            {
+                conexion = S_ConexionBD.getConexion();
+
+                conexion.Open();
+                desde=desde.Replace(",", ".");
+                hasta=hasta.Replace(",","."); 
+                tasa=tasa.Replace(",", "."); 
+                rebaja=rebaja.Replace(",", ".");
+                
+                SqlCommand da = new SqlCommand("insert into impuesto(desde,hasta,tasa,rebaja) values(@desde,@hasta,@tasa,@rebaja);", conexion);
+                da.Parameters.AddWithValue("@desde", desde);
+                da.Parameters.AddWithValue("@hasta", hasta);
+                da.Parameters.AddWithValue("@tasa", tasa);
+                da.Parameters.AddWithValue("@rebaja", rebaja);
+
+                da.ExecuteNonQuery();
+                estado = true;
+            }
+            catch (SqlException ex)
+            {
+                if (ex.Number == 2627)
+                    MessageBox.Show("El código ya existe, ingrese uno distinto", "Código Existente", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                else
+                    MessageBox.Show("Error al insertar los datos\n" + ex.Message, "Error con la BD,Número:" + ex.Number, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                estado = false;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Ocurrió un error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                estado = false;
+            }
+            finally
+            {
+                conexion.Close();
+            }
+
+
+            return estado;
+        }
+
+        public Boolean ModificarDatos(String desde, String hasta, String tasa, String rebaja)
+        {
+            Boolean estado = false;
+
+            SqlConnection conexion = null;
+
+            try
+            {
+                conexion = S_ConexionBD.getConexion();
+
+                conexion.Open();
+                
+                desde=desde.Replace(",", ".");
+                hasta=hasta.Replace(",","."); 
+                tasa=tasa.Replace(",", "."); 
+                rebaja=rebaja.Replace(",", ".");
+                
+                SqlCommand da = new SqlCommand("update impuesto set tasa=@tasa, rebaja=@rebaja where desde=@desde and hasta=@hasta", conexion);
+                da.Parameters.AddWithValue("@tasa", tasa);
+                da.Parameters.AddWithValue("@rebaja", rebaja);
+                da.Parameters.AddWithValue("@desde", desde);
+                da.Parameters.AddWithValue("@hasta", hasta);
+                
+                da.ExecuteNonQuery();
+                estado = true;
+            }
+            catch (SqlException ex)
+            {
+                if (ex.Number == 2627)
+                    MessageBox.Show("El código ya existe, ingrese uno distinto", "Código Existente", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                else
+                    MessageBox.Show("Error al modificar los datos\n" + ex.Message, "Error con la BD,Número:" + ex.Number, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                estado = false;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Ocurrió un error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                estado = false;
+            }
+            finally
+            {
+                conexion.Close();
+            }
+
+
+            return estado;
+        }
+    }
+}
