@@ -16,6 +16,7 @@ namespace GestionRemuneraciones
                 if(S_ConexionBD.getConexion()!=null)
                 {
                     Acceso_Reservado.setAcceso(con.Nombre_Usuario);
+                    S_NivelAcceso.Nombre_Usuario = con.Nombre_Usuario;
                 }
             }
             catch (Exception e)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
+using Util;
 using System.Windows.Forms;
 
 namespace GestionRemuneraciones

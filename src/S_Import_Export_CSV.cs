@@ -10,7 +10,7 @@ using Util;
 
 namespace GestionRemuneraciones
 {
-    public class Import_Export_CSV
+    public class S_Import_Export_CSV
     {
         public DataTable ImportarCSV(string fileName, Encoding encoding, string separator)
         {
@@ -109,8 +109,9 @@ namespace GestionRemuneraciones
                 throw new Exception("No se encuentra el archivo");
             }
         }
-        public void ExportarCSV(string consulta,string tabla, string separador,string archivo)
+        public void ExportarCSV(string consulta,string tabla, string separador, string delimitador, SqlConnection conexion)
         {
+            string archivo = Path.Combine(Path.GetTempPath(), tabla + ".csv");
             try
             {
                 Barra_progreso barra = new Barra_progreso("Por favor espere un momento...");
@@ -118,7 +119,7 @@ namespace GestionRemuneraciones
                 barra.Show();
                 barra.aumentarBarra();
 
-                DataSet ds = getConsulta(consulta, tabla);
+                DataSet ds = getConsulta(consulta, tabla, conexion);
                 barra.aumentarBarra();
                 Stream stream;
                 StreamWriter salida;
@@ -142,7 +143,7 @@ namespace GestionRemuneraciones
                 for (filas = 0; filas < registros; filas++)
                 {
                     for (columna = 0; columna < columnas; columna++)
-                        linea = linea + ds.Tables[0].Rows[filas][columna].ToString() + separador;
+                        linea = linea + delimitador + ds.Tables[0].Rows[filas][columna].ToString() + delimitador + separador;
                     salida.WriteLine(linea);
                     linea = "";
                 }
@@ -155,9 +156,10 @@ namespace GestionRemuneraciones
             {
             }
         }
-        public void ExportarPlantilla(string tabla, string separador, string archivo)
+        public void ExportarPlantilla(string tabla, string separador, string delimitador, SqlConnection conexion)
         {
-            DataSet ds = getConsulta("select top 1 * from " + tabla, tabla);
+            string archivo = Path.Combine(Path.GetTempPath(), tabla + ".csv");
+            DataSet ds = getConsulta("select top 1 * from " + tabla, tabla, conexion);
             Stream stream;
             StreamWriter salida;
 
@@ -217,13 +219,13 @@ namespace GestionRemuneraciones
             }
             salida.Close();
         }
-        private DataSet getConsulta(string consulta,string tabla)
+        private DataSet getConsulta(string consulta,string tabla, SqlConnection conexion = null)
         {
             DataSet ds = new DataSet();//resultados la consulta es devuelta en el dataset 
             SqlConnection conn = null;
             try
             {
-                conn = S_ConexionBD.getConexion();
+                conn = conexion ?? S_ConexionBD.getConexion();
                 SqlCommand command = new SqlCommand(); // se utiliza para ejecutar una instruccion en sql (select,insert,update)
                 command.Connection = conn;
                 command.CommandTimeout = 50; //segundos en los que se desconectara la conexión, si es que no se ha ejecutado

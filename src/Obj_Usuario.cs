@@ -1,0 +1,7 @@
+namespace GestionRemuneraciones
+{
+    public class Obj_Usuario
+    {
+        public string Contrasena { get; set; }
+    }
+}
