@@ -46,7 +46,7 @@ namespace GestionRemuneraciones
             if(cod_region.Equals(""))
                 return new S_ConsultasGenericas().Consultas_1_Dimension(S_ConexionBD.getConexion(), "select comuna from comuna order by comuna");
  
-            return new S_ConsultasGenericas().Consultas_1_Dimension(S_ConexionBD.getConexion(), "select comuna from comuna where cod_region='" + Escapar(cod_region) + "' order by comuna");
+            return new S_ConsultasGenericas().Consultas_1_Dimension(S_ConexionBD.getConexion(), "select comuna from comuna where codigo_region='" + Escapar(cod_region) + "' order by comuna");
         }
 
         internal DataTable GetRegiones(string filtroValor, string columna, bool vigente, string filtroAdicional, string orderBy, bool primeros200)

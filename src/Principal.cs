@@ -25,8 +25,8 @@ namespace GestionRemuneraciones
             Agregar(txt_contrasena, 100, 42);
             Agregar(button_conectar, 12, 75, "Conectar", button_conectar_Click);
             Agregar(button_desconectar, 195, 75, "Desconectar", button_desconectar_Click);
-            Agregar(button_importarLugares, 12, 110, "Importar lugares de trabajo", (s, e) => new SG_Importar("lugar_trabajo").Show(this));
-            Agregar(button_importarRaciones, 195, 110, "Importar raciones", (s, e) => new SG_Importar("raciones").Show(this));
+            Agregar(button_importarLugares, 12, 110, "Importar lugares de trabajo", button_importarLugares_Click);
+            Agregar(button_importarRaciones, 195, 110, "Importar raciones", button_importarRaciones_Click);
             Agregar(label_estado, 12, 150);
             label_estado.Width = 340;
             AcceptButton = button_conectar;
@@ -66,6 +66,16 @@ namespace GestionRemuneraciones
             {
                 MessageBox.Show(ex.Message, "No se puede conectar", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
+        }
+
+        private void button_importarLugares_Click(object sender, EventArgs e)
+        {
+            new SG_Importar("lugar_trabajo").Show(this);
+        }
+
+        private void button_importarRaciones_Click(object sender, EventArgs e)
+        {
+            new SG_Importar("raciones").Show(this);
         }
 
         private void button_desconectar_Click(object sender, EventArgs e)
