@@ -24,9 +24,9 @@ namespace GestionRemuneraciones
             Agregar(new Label { Text = "Contraseña:" }, 12, 45);
             Agregar(txt_contrasena, 100, 42);
             Agregar(button_conectar, 12, 75, "Conectar", button_conectar_Click);
-            Agregar(button_desconectar, 195, 75, "Desconectar", button_desconectar_Click);
+            Agregar(button_desconectar, 188, 75, "Desconectar", button_desconectar_Click);
             Agregar(button_importarLugares, 12, 110, "Importar lugares de trabajo", button_importarLugares_Click);
-            Agregar(button_importarRaciones, 195, 110, "Importar raciones", button_importarRaciones_Click);
+            Agregar(button_importarRaciones, 188, 110, "Importar raciones", button_importarRaciones_Click);
             Agregar(label_estado, 12, 150);
             label_estado.Width = 340;
             AcceptButton = button_conectar;
@@ -39,7 +39,7 @@ namespace GestionRemuneraciones
             if (texto != null)
             {
                 control.Text = texto;
-                control.Size = new Size(170, 28);
+                control.Size = new Size(165, 28);
             }
             if (click != null)
                 control.Click += click;
