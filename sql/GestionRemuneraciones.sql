@@ -274,7 +274,8 @@ CREATE TABLE dbo.person (
     seguro_sobrevivencia char(1) NULL,
     CONSTRAINT PK_person PRIMARY KEY (cod_empleado),
     CONSTRAINT FK_person_empresa FOREIGN KEY (cod_empresa) REFERENCES dbo.empresa (cod_empresa),
-    CONSTRAINT FK_Sueldos_Lugar_trabajo FOREIGN KEY (codigo_lugar_trabajo) REFERENCES dbo.lugar_trabajo (codigo_lugar_trabajo)
+    CONSTRAINT FK_Sueldos_Lugar_trabajo FOREIGN KEY (codigo_lugar_trabajo) REFERENCES dbo.lugar_trabajo (codigo_lugar_trabajo),
+    CONSTRAINT FK_person_horario FOREIGN KEY (cod_horario) REFERENCES dbo.horario (cod_horario)
 )
 GO
 CREATE TABLE dbo.programa_person (

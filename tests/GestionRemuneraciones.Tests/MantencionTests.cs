@@ -67,6 +67,7 @@ namespace GestionRemuneraciones.Tests
         [Fact]
         public void ApvHaberesHorario_InsertaModificaYRepetido()
         {
+            Limpiar();
             Ejecutar("delete from apv where codigo_apv between 800 and 899");
             Ejecutar("delete from haber_descto where cod_haber between 800 and 899");
             Ejecutar("delete from horario where cod_horario between 800 and 899");
@@ -88,6 +89,11 @@ namespace GestionRemuneraciones.Tests
             Assert.Contains(Dialogos.Cerrar(() => Assert.False(new Horario_BD().InsertarDatos("801", "1", "x", "x"))), m => m.Contains("ya existe"));
             Assert.True(new Horario_BD().ModificarDatos("801", "3", "mixto", "09:00 a 18:00"));
             Assert.Equal("MIXTO", Valor("select descripcion from horario where cod_horario=801 and cod_jornada=3"));
+            Empresa(801);
+            Empleado(803, 801, null);
+            Ejecutar("update person set cod_horario=802 where cod_empleado=803");
+            Assert.Contains(Dialogos.Cerrar(() => Assert.False(new Horario_BD().EliminarDatos("802"))), m => m.Contains("dependencia"));
+            Ejecutar("delete from person where cod_empleado=803");
             Assert.True(new Horario_BD().EliminarDatos("802"));
             Assert.Equal(1, Valor("select count(*) from horario where cod_horario between 800 and 899"));
         }
