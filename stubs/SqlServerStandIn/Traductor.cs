@@ -510,6 +510,13 @@ end $$;
                     string op = Unir(p.GetRange(s, p.Count - s)); p.RemoveRange(s, p.Count - s);
                     p.Add($"tsql_texto({op}) collate \"default\" " + (no ? "not ilike" : "ilike"));
                 }
+                else if (w == "order" && i < b && Low(t[i]) == "by")
+                {
+                    // SQL Server sorts NULL below every value.
+                    p.Add("order by " + string.Join(", ", Argumentos(t, i + 1, b).Select(z =>
+                        Expr(t, z.Item1, z.Item2, c) + (Low(t[z.Item2 - 1]) == "desc" ? " nulls last" : " nulls first"))));
+                    i = b;
+                }
                 else if (w == "information_schema" && Es(t, i, b, ".") && i + 1 < b && Low(t[i + 1]) == "columns") { p.Add(Columnas); i += 2; }
                 else if (w == "current_timestamp") p.Add("localtimestamp(3)");
                 else if (w == "system_user") p.Add(Usuario);
