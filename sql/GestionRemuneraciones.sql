@@ -484,13 +484,13 @@ AS
 BEGIN
     RETURN (SELECT convert(int, CASE
         WHEN @dato = 4 THEN (SELECT isnull(sum(valor), 0) FROM detalle_liquidacion
-              WHERE cod_haber = 6000 AND cod_empleado = @cod_empleado AND corr_liquidacion = @corr_liquidacion)
+              WHERE cod_haber IN (6000, 6002, 7000) AND cod_empleado = @cod_empleado AND corr_liquidacion = @corr_liquidacion)
         WHEN @dato = 44 THEN (SELECT isnull(sum(valor), 0) FROM detalle_finiquito
-              WHERE cod_haber = 6000 AND cod_empleado = @cod_empleado AND corr_liquidacion = @corr_liquidacion)
+              WHERE cod_haber IN (6000, 6002, 7000) AND cod_empleado = @cod_empleado AND corr_liquidacion = @corr_liquidacion)
         WHEN @dato = 5 THEN (SELECT isnull(-sum(d.valor), 0) FROM detalle_liquidacion d, haber_descto h WHERE d.cod_haber = h.cod_haber
-              AND h.tipo = 'D' AND d.cod_empleado = @cod_empleado AND d.corr_liquidacion = @corr_liquidacion)
+              AND h.tipo = 'D' AND d.cod_haber <> 3400 AND d.cod_empleado = @cod_empleado AND d.corr_liquidacion = @corr_liquidacion)
         WHEN @dato = 55 THEN (SELECT isnull(-sum(d.valor), 0) FROM detalle_finiquito d, haber_descto h WHERE d.cod_haber = h.cod_haber
-              AND h.tipo = 'D' AND d.cod_empleado = @cod_empleado AND d.corr_liquidacion = @corr_liquidacion)
+              AND h.tipo = 'D' AND d.cod_haber <> 3400 AND d.cod_empleado = @cod_empleado AND d.corr_liquidacion = @corr_liquidacion)
         ELSE 0 END))
 END
 GO

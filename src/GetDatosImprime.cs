@@ -249,7 +249,7 @@ namespace GestionRemuneraciones
                 " ( " +
                 "  dbo.getValorDF(5000,f.corr_liquidacion,p.cod_empleado) + dbo.getValorDF(5001,f.corr_liquidacion,p.cod_empleado) " +
                 " ) as 'Gratificación', " +
-                " dbo.getBonificacion(l.corr_liquidacion,p.cod_empleado,'L') + dbo.getBonificacion(l.corr_liquidacion,p.cod_empleado,'F') as 'Bonificación', " +
+                " dbo.getBonificacion(l.corr_liquidacion,p.cod_empleado,'L') + dbo.getBonificacion(f.corr_liquidacion,p.cod_empleado,'F') as 'Bonificación', " +
 
                 " (select sum(valor) from detalle_liquidacion d, haber_descto h where d.cod_haber=h.cod_haber and " +
                 " h.imponible='S' and d.cod_empleado=p.cod_empleado and d.corr_liquidacion = l.corr_liquidacion) + " +
@@ -304,7 +304,7 @@ namespace GestionRemuneraciones
                 " dbo.getValorDL(6002,l.corr_liquidacion,p.cod_empleado) + dbo.getValorDL(7000,l.corr_liquidacion,l.cod_empleado) +  "+
                 " -dbo.getValorDL(3400,l.corr_liquidacion,l.cod_empleado) +  " +
                 " (  " +
-                "    cast(dbo.getDatosColilla(p.cod_empleado,l.corr_liquidacion,null,null,55) as int) +  dbo.getValorDF(6000,f.corr_liquidacion,p.cod_empleado) + "+
+                "    cast(dbo.getDatosColilla(p.cod_empleado,f.corr_liquidacion,null,null,55) as int) +  dbo.getValorDF(6000,f.corr_liquidacion,p.cod_empleado) + "+
                 "    dbo.getValorDF(6002,f.corr_liquidacion,p.cod_empleado) + dbo.getValorDF(7000,f.corr_liquidacion,p.cod_empleado) +  "+
                 "    -dbo.getValorDF(3400,f.corr_liquidacion,l.cod_empleado) " +
                 "   ) " +
