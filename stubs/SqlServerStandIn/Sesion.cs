@@ -108,14 +108,24 @@ namespace SqlServerStandIn
             bool bien;
             try
             {
+                bool sql = proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase);
+                string omitido = null;
                 while (!l.Fin)
                 {
                     var nombre = l.BVarchar();
-                    l.U8();
-                    pars.Add(new(nombre, l.Valor()));
+                    bool defecto = (l.U8() & 2) != 0;
+                    var valor = l.Valor();
+                    // A parameter sent as DEFAULT (a null Value in SqlClient) takes the procedure's default; sp_executesql has none.
+                    if (!defecto) pars.Add(new(nombre, valor));
+                    else omitido ??= nombre;
                 }
                 var literales = pars.Select(p => new KeyValuePair<string, string>(p.Key, Lector.Literal(p.Value))).ToList();
-                if (proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
+                if (sql && omitido != null)
+                {
+                    r.Error(8178, $"The parameterized query '({pars[1].Value}){pars[0].Value}' expects the parameter '{omitido}', which was not supplied.");
+                    bien = false;
+                }
+                else if (sql)
                 {
                     var valores = new Dictionary<string, string>(literales.Skip(2), StringComparer.OrdinalIgnoreCase);
                     bien = Ejecutar(() => Traductor.Traducir((string)pars[0].Value, n => valores.GetValueOrDefault(n)), r, 0xFF);
