@@ -648,7 +648,7 @@ WHERE e.cod_empresa = p.cod_empresa AND l.cod_empleado = p.cod_empleado
 GO
 
 -- Procedimientos
-CREATE PROCEDURE dbo.setBanco @cod_banco decimal(10,0), @descripcion_banco varchar(50), @vigente bit
+CREATE PROCEDURE dbo.setBanco @cod_banco decimal(10,0), @descripcion_banco varchar(50) = NULL, @vigente bit
 AS
 BEGIN
     DECLARE @antiguo varchar(500)
@@ -672,7 +672,7 @@ BEGIN
     END
 END
 GO
-CREATE PROCEDURE dbo.setSalud @cod_salud decimal(10,0), @nombre varchar(50), @abrev varchar(20), @vigente bit
+CREATE PROCEDURE dbo.setSalud @cod_salud decimal(10,0), @nombre varchar(50) = NULL, @abrev varchar(20) = NULL, @vigente bit
 AS
 BEGIN
     DECLARE @antiguo varchar(500)
@@ -696,7 +696,7 @@ BEGIN
     END
 END
 GO
-CREATE PROCEDURE dbo.setAPV @cod_apv decimal(10,0), @cod_previred varchar(10), @nombre_apv varchar(50), @tipo varchar(30), @vigente bit
+CREATE PROCEDURE dbo.setAPV @cod_apv decimal(10,0), @cod_previred varchar(10) = NULL, @nombre_apv varchar(50) = NULL, @tipo varchar(30) = NULL, @vigente bit
 AS
 BEGIN
     DECLARE @antiguo varchar(500)
@@ -750,20 +750,20 @@ BEGIN
             convert(varchar(10), @cod_haber) + ': ' + convert(varchar(30), @valor))
 END
 GO
-CREATE PROCEDURE dbo.setPersonal @cod_empleado decimal(10,0), @cod_empresa smallint, @rut decimal(10,0), @dv varchar(1),
-    @apellido_paterno varchar(30), @apellido_materno varchar(30), @nombre1 varchar(30), @nombre2 varchar(30), @sexo varchar(1),
-    @fecha_nacimiento datetime, @fecha_ingreso datetime, @fecha_termino datetime, @cod_departamento smallint,
-    @estado_civil varchar(1), @direccion varchar(100), @codigo_comuna smallint, @codigo_ciudad smallint,
-    @fono1 varchar(20), @fono2 varchar(20), @fono3 varchar(20), @nacionalidad varchar(30), @tipo_contrato varchar(1),
-    @cod_cargo smallint, @codigo_lugar_trabajo decimal(10,0), @sueldo_base decimal(18,2), @cod_afp smallint,
-    @ahorro_afp decimal(18,4), @moneda_ahorro_afp varchar(10), @cod_salud smallint, @pactado_salud decimal(18,4),
-    @moneda_pactado_salud varchar(10), @cod_jornada smallint, @seguro_de_cesantia varchar(1), @forma_pago varchar(20),
-    @tarjeta_bancaria decimal(20,0), @cod_banco smallint, @reservado varchar(1), @supervisor decimal(10,0),
-    @cod_apv decimal(10,0), @monto_apv decimal(18,4), @moneda_apv varchar(10), @formapagoapv smallint,
-    @jubilado varchar(1), @jubilado_impone varchar(1), @asig_familiar varchar(1), @cargas_familiares smallint,
-    @tramo_asig_familiar smallint, @corr_liquidacion smallint, @fecha_contrato datetime, @cod_afc smallint,
-    @fecha_afiliacion datetime, @cod_horario smallint, @numero_licitacion varchar(30), @bloqueado bit,
-    @observacion varchar(500), @gratificacion_garantizada varchar(10), @seguro_sobrevivencia varchar(1)
+CREATE PROCEDURE dbo.setPersonal @cod_empleado decimal(10,0), @cod_empresa smallint = NULL, @rut decimal(10,0) = NULL, @dv varchar(1) = NULL,
+    @apellido_paterno varchar(30) = NULL, @apellido_materno varchar(30) = NULL, @nombre1 varchar(30) = NULL, @nombre2 varchar(30) = NULL, @sexo varchar(1) = NULL,
+    @fecha_nacimiento datetime = NULL, @fecha_ingreso datetime = NULL, @fecha_termino datetime = NULL, @cod_departamento smallint = NULL,
+    @estado_civil varchar(1) = NULL, @direccion varchar(100) = NULL, @codigo_comuna smallint = NULL, @codigo_ciudad smallint = NULL,
+    @fono1 varchar(20) = NULL, @fono2 varchar(20) = NULL, @fono3 varchar(20) = NULL, @nacionalidad varchar(30) = NULL, @tipo_contrato varchar(1) = NULL,
+    @cod_cargo smallint = NULL, @codigo_lugar_trabajo decimal(10,0) = NULL, @sueldo_base decimal(18,2) = NULL, @cod_afp smallint = NULL,
+    @ahorro_afp decimal(18,4) = NULL, @moneda_ahorro_afp varchar(10) = NULL, @cod_salud smallint = NULL, @pactado_salud decimal(18,4) = NULL,
+    @moneda_pactado_salud varchar(10) = NULL, @cod_jornada smallint = NULL, @seguro_de_cesantia varchar(1) = NULL, @forma_pago varchar(20) = NULL,
+    @tarjeta_bancaria decimal(20,0) = NULL, @cod_banco smallint = NULL, @reservado varchar(1) = NULL, @supervisor decimal(10,0) = NULL,
+    @cod_apv decimal(10,0) = NULL, @monto_apv decimal(18,4) = NULL, @moneda_apv varchar(10) = NULL, @formapagoapv smallint = NULL,
+    @jubilado varchar(1) = NULL, @jubilado_impone varchar(1) = NULL, @asig_familiar varchar(1) = NULL, @cargas_familiares smallint = NULL,
+    @tramo_asig_familiar smallint = NULL, @corr_liquidacion smallint = NULL, @fecha_contrato datetime = NULL, @cod_afc smallint = NULL,
+    @fecha_afiliacion datetime = NULL, @cod_horario smallint = NULL, @numero_licitacion varchar(30) = NULL, @bloqueado bit = NULL,
+    @observacion varchar(500) = NULL, @gratificacion_garantizada varchar(10) = NULL, @seguro_sobrevivencia varchar(1) = NULL
 AS
 BEGIN
     DECLARE @antiguo varchar(500)
