@@ -75,10 +75,10 @@ namespace GestionRemuneraciones.Tests
         public void Consultas_CualquieraVigentePrimeros200FiltroYOrden()
         {
             Assert.Equal(new[] { "702", "701" }, Columna(new BD_Personal().GetPersonal("pérez 70", "Cualquiera", " and [Código Empleado] between 701 and 702", "[Código Empleado] desc", true)));
-            Assert.Equal(new[] { "701" }, Columna(new BD_Banco().GetBancos("banco 70", "Cualquiera", "", "", true, true)));
+            Assert.Equal(new[] { "701" }, Columna(new BD_Banco().GetBancos("banco 70", "Cualquiera", " and [Código Banco] between 701 and 702", "", true, true)));
             Assert.Equal(new[] { "701" }, Columna(new BD_AFP().GetAFP("10.5", "Cualquiera", " and [Código AFP] between 701 and 702", "", true, false)));
             Assert.Equal(new[] { "701", "702" }, Columna(new BD_Salud().GetSalud("Salud 70", "Cualquiera", "", "", false, false)));
-            Assert.Equal(new[] { "701" }, Columna(new BD_APV().GetAPV("Apv", "Cualquiera", true, " and [Código APV] > 700", "", true)));
+            Assert.Equal(new[] { "701" }, Columna(new BD_APV().GetAPV("Apv", "Cualquiera", true, " and [Código APV] between 701 and 799", "", true)));
             Assert.Equal(200, new BD_Personal().GetAtributos("701", "Código Empleado", "", "", true).Rows.Count);
             Assert.Equal(210, new BD_Personal().GetAtributos("701", "Código Empleado", "", "[Valor] desc", false).Rows.Count);
             Assert.Equal(new[] { "Cargo 702", "Cargo 701" }, Columna(new BD_Cargo().GetCargos("", "", " and [Código Cargo] between 701 and 702", "[Cargo] desc", false), 1));

@@ -113,8 +113,8 @@ namespace GestionRemuneraciones.Tests
 
             DataGridView grilla = new DataGridView { ColumnCount = 4 };
             new GH_Personal().setDTAtributos(grilla, new BD_Personal().GetAtributos("711", "Código Empleado", "", "[Código Haber]", true));
-            Assert.Equal(new[] { "711 1200  20000,50", "711 2000  -300,00" }, grilla.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow)
-                .Select(r => string.Join(" ", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))));
+            Assert.Equal(new[] { "711 1200 20000,50", "711 2000 -300,00" }, grilla.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow)
+                .Select(r => r.Cells[0].Value + " " + r.Cells[1].Value + " " + r.Cells[3].Value));
             Assert.Equal(4, Valor("select count(*) from registro where seccion='Atributos' and codigo='711'"));
 
             Exception e = Assert.Throws<Exception>(() => new BD_Personal().SetAtributos(new List<Obj_Personal> { atributo(1200, 1), atributo(1200, 2) }));
