@@ -144,7 +144,7 @@ namespace GestionRemuneraciones
                         /**
                          * En caso de que la licencia comience en un mes anterior al de ingreso
                          * */
-                else if (TInicio.Month < Ingreso.Month)
+                else if (TInicio < new DiasMes().GetFirstDayOfMonth(Ingreso))
                 {
                     TimeSpan dif = new DiasMes().GetLastDayOfMonth(Ingreso) - new DiasMes().GetFirstDayOfMonth(Ingreso);
                     int fecha_diferencia = (dif.Days)+1;
@@ -228,6 +228,8 @@ namespace GestionRemuneraciones
                         if (fecha_diferencia < 0) fecha_diferencia = 0;
 
                         datetime = datetime.AddMonths(1);
+                        dif = new DiasMes().GetLastDayOfMonth(datetime) - new DiasMes().GetFirstDayOfMonth(datetime);
+                        fecha_diferencia = (dif.Days) + 1;
                     }
                     
                     
@@ -364,6 +366,8 @@ namespace GestionRemuneraciones
 
                         intDias -= fecha_diferencia;
                         datetime = datetime.AddMonths(1);
+                        dif = new DiasMes().GetLastDayOfMonth(datetime) - new DiasMes().GetFirstDayOfMonth(datetime);
+                        fecha_diferencia = (dif.Days) + 1;
                     }
 
                     if (TTermino > Ingreso && intDias > 0)

@@ -37,6 +37,12 @@ namespace GestionRemuneraciones.Tests
             Assert.Equal("6:5:10-06-2024", Ausencias());
             Assert.Equal("6:04-06-2024/08-06-2024", Movimientos());
             Assert.Equal(1, Valor("select count(*) from licencia where cod_empleado=801"));
+
+            // Cruza el fin de año, ingresada en enero: los 22 días van en enero.
+            Assert.True(bd.InsertarDatos("801", "1", "20-12-2023", "10-01-2024", "22", "05-01-2024"));
+            // Pasa por febrero de 2025 y termina el 1 de marzo (11 + 30 + 28 + 1).
+            Assert.True(bd.InsertarDatos("801", "1", "20-12-2024", "01-03-2025", "72", "20-12-2024"));
+            Assert.Equal("1:22:05-01-2024 6:5:10-06-2024 12:11:20-12-2024 1:30:20-12-2024 2:28:20-12-2024 3:1:20-12-2024", Ausencias());
         }
     }
 }
