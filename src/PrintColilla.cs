@@ -65,6 +65,13 @@ namespace GestionRemuneraciones
 
         private void printDoc_PrintPage(object sender, PrintPageEventArgs e)
         {
+            // On the printer the page is drawn in points scaled by 0.72 (72 points are 100 display units), so
+            // Mono places text where Windows does; the preview keeps the default units.
+            if (!printDoc.PrintController.IsPreview)
+            {
+                e.Graphics.PageUnit = GraphicsUnit.Point;
+                e.Graphics.ScaleTransform(0.72f, 0.72f);
+            }
             // Each section is laid out below the rectangle returned by the one before it, so the
             // order header, body, footer is required.
             Rectangle rectEnc = printEncabezado(sender, e);

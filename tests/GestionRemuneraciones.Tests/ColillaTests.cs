@@ -54,8 +54,11 @@ namespace GestionRemuneraciones.Tests
             string hoja1 = Ejecutar("pdftotext", "-f 1 -l 1 \"" + pdf + "\" -"), hoja2 = Ejecutar("pdftotext", "-f 2 -l 2 \"" + pdf + "\" -");
             File.Delete(pdf);
 
-            // En Mono (libgdiplus) el texto impreso sale 100/72 más grande que los recuadros: el borde derecho y el pie quedan fuera de la hoja.
             Assert.Contains("PEREZ SOTO JUAN", hoja1);
+            Assert.Contains("$ 57200", hoja1);
+            Assert.Contains("A PAGAR $ 462800", hoja1);
+            Assert.Contains("RECIBÍ CONFORME", hoja1);
+            Assert.Contains("PAGO CON TARJETA BANCARIA: 1234", hoja1);
             Assert.Contains("HORAS EXTRAORDINAR", hoja1);
             Assert.Contains("AGUINALDO", hoja1);
             Assert.Contains("ROJAS DIAZ ANA", hoja2);
