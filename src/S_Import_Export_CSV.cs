@@ -102,7 +102,7 @@ namespace GestionRemuneraciones
             strw.Close();
             try
             {
-                Process.Start(archivo);
+                Abrir(archivo);
             }
             catch (Exception)
             {
@@ -150,11 +150,18 @@ namespace GestionRemuneraciones
                 salida.Close();
                 barra.aumentarBarra();
                 barra.Dispose();
-                Process.Start(archivo);
+                Abrir(archivo);
             }
             catch (Exception)
             {
             }
+        }
+        private void Abrir(string archivo)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                Process.Start("xdg-open", "\"" + archivo + "\"");
+            else
+                Process.Start(archivo);
         }
         public void ExportarPlantilla(string tabla, string separador, string delimitador, SqlConnection conexion)
         {
@@ -176,7 +183,7 @@ namespace GestionRemuneraciones
             salida.Close();
             try
             {
-                Process.Start(archivo);
+                Abrir(archivo);
             }
             catch (Exception)
             {

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
@@ -33,9 +32,7 @@ namespace GestionRemuneraciones.Tests
             grilla.Rows.Add(741, "Banco Año");
             grilla.Rows.Add(742, "Otro");
 
-            // Sin visor de CSV en el escritorio, ExportarCSV avisa después de escribir el archivo.
-            Exception e = Record.Exception(() => new S_Import_Export_CSV().ExportarCSV(grilla, "|", archivo));
-            Assert.True(e == null || e.Message == "No se encuentra el archivo");
+            new S_Import_Export_CSV().ExportarCSV(grilla, "|", archivo);
             Assert.Equal(new[] { "CODIGO|NOMBRE|", "741|Banco Año|", "742|Otro|" }, Leer(archivo));
         }
 

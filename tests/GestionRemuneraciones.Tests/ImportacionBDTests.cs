@@ -36,8 +36,7 @@ namespace GestionRemuneraciones.Tests
             Ejecutar("insert into lugar_trabajo (codigo_lugar_trabajo, descripcion, direccion, cod_comuna, cod_ciudad) values (901, 'ANTIGUA', 'CALLE 1', 1, 1)");
             SG_Importar importar = AbrirImportar("button_importarLugares_Click");
 
-            // Sin visor de CSV en el escritorio, ExportarPlantilla avisa después de escribir el archivo.
-            try { Invocar(importar, "linkLabel_obtenerPlantilla_LinkClicked"); } catch (System.Reflection.TargetInvocationException) { }
+            Invocar(importar, "linkLabel_obtenerPlantilla_LinkClicked");
             Assert.Equal("CODIGO_LUGAR_TRABAJO;COD_EMPRESA;DESCRIPCION;DIRECCION;COD_COMUNA;COD_CIUDAD;DV_RBD;ESCUELA;UNIDAD_TERRITORIAL;DEPENDENCIA;SECTOR;ACCESO;CODIGO_RBD;NIVEL_EDUCACION;",
                 File.ReadAllLines(Path.Combine(Path.GetTempPath(), "lugar_trabajo.csv"))[0]);
 
