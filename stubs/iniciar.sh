@@ -15,7 +15,11 @@ export DOTNET_NOLOGO=1 DOTNET_CLI_TELEMETRY_OPTOUT=1
 sql() { runuser -u postgres -- psql -p "$pgpuerto" -qAtX -v ON_ERROR_STOP=1 -c "$1"; }
 escucha() { (exec 3<>"/dev/tcp/127.0.0.1/$puerto") 2>/dev/null; }
 
-pg_ctlcluster 15 main start 2>/dev/null || pg_ctlcluster 15 main status >/dev/null
+if ! pg_isready -q -h 127.0.0.1 -p "$pgpuerto"; then
+    # a server killed with the machine (left a zombie, or its PID used again) leaves a socket lock that stops the start
+    rm -f "/var/run/postgresql/.s.PGSQL.$pgpuerto.lock"
+    pg_ctlcluster 15 main start || true
+fi
 for i in $(seq 60); do pg_isready -q -h 127.0.0.1 -p "$pgpuerto" && break; sleep 1; done
 [ -n "$(sql "SELECT 1 FROM pg_roles WHERE rolname = 'admin'")" ] || sql "CREATE ROLE admin LOGIN PASSWORD 'Admin.2024'"
 
