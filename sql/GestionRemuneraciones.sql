@@ -95,6 +95,7 @@ GO
 CREATE TABLE dbo.departamento (
     cod_departamento smallint NOT NULL,
     departamento varchar(50) NOT NULL,
+    vigente bit NULL,
     CONSTRAINT PK_departamento PRIMARY KEY (cod_departamento)
 )
 GO
@@ -551,7 +552,7 @@ SELECT cod_cargo AS [Código Cargo], cargo AS [Cargo]
 FROM cargo
 GO
 CREATE VIEW dbo.getDepartamentos AS
-SELECT cod_departamento AS [Código Departamento], departamento AS [Departamento]
+SELECT cod_departamento AS [Código Departamento], departamento AS [Departamento], vigente AS [Vigente]
 FROM departamento
 GO
 CREATE VIEW dbo.getEmpresa AS
@@ -626,7 +627,7 @@ GO
 CREATE VIEW dbo.getRegistro AS
 SELECT r.responsable AS [Nombre Usuario], rol.nombre AS [Nombre Completo], r.fecha AS [Fecha Registro],
        r.seccion AS [Sección Afectada], r.accion AS [Acción Realizada], r.codigo AS [Código],
-       r.valor_antiguo AS [Valor Antiguo], r.valor_antiguo AS [Valor Original], r.valor_nuevo AS [Valor Nuevo]
+       r.valor_antiguo AS [Valor Antiguo], r.valor_nuevo AS [Valor Nuevo]
 FROM registro r LEFT OUTER JOIN rol ON rol.rol = r.responsable
 GO
 CREATE VIEW dbo.getNominaBCICSV AS

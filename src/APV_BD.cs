@@ -61,10 +61,9 @@ namespace GestionRemuneraciones
             }
             finally
             {
-                // Runs on every path, including when the SqlException is caught; if getConexion
-                // itself throws, conexion is still null here and this call raises a
-                // NullReferenceException that replaces the original error.
-                conexion.Close();
+                // Runs on every path, including when the SqlException is caught; conexion is
+                // still null here when getConexion throws or gives no connection.
+                if (conexion != null) conexion.Close();
             }
 
 
@@ -114,8 +113,7 @@ namespace GestionRemuneraciones
             }
             finally
             {
-                // Same as in the insert: a null conexion makes this throw inside finally.
-                conexion.Close();
+                if (conexion != null) conexion.Close();
             }
 
 

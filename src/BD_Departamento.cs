@@ -12,7 +12,7 @@ namespace GestionRemuneraciones
         internal DataTable GetDepartamentos(string filtroValor, string columna, Boolean vigente, string filtroAdicional, Boolean primeros200)
         {
  
-            return ConsultaBD.BuscarCualquierColumna(columna, filtroValor, string.Empty, filtroAdicional, string.Empty, "getDepartamentos", "Código Departamento", primeros200,S_ConexionBD.getConexion());
+            return ConsultaBD.BuscarCualquierColumna(columna, filtroValor, vigente ? "Vigente" : string.Empty, filtroAdicional, string.Empty, "getDepartamentos", "Código Departamento", primeros200,S_ConexionBD.getConexion());
         }
 
 

@@ -158,7 +158,7 @@ namespace GestionRemuneraciones
 
         }
 
-        internal void SetAtributos(List<Obj_Personal> oAtr)
+        internal void SetAtributos(decimal codPersonal, List<Obj_Personal> oAtr)
         {
             SqlConnection con = null; SqlTransaction trans = null;
 
@@ -176,7 +176,7 @@ namespace GestionRemuneraciones
                 cmd.Transaction = trans;
                 cmd.CommandType = CommandType.Text;
                 cmd.CommandText = "delete from atributos where cod_empleado=@cod_empleado";
-                cmd.Parameters.Add("@cod_empleado", System.Data.SqlDbType.Decimal).Value = oAtr[0].CodPersonal;
+                cmd.Parameters.Add("@cod_empleado", System.Data.SqlDbType.Decimal).Value = codPersonal;
                 cmd.ExecuteNonQuery();
 
                 cmd.CommandType = CommandType.StoredProcedure;

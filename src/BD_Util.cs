@@ -110,7 +110,7 @@ namespace GestionRemuneraciones
                                       " or convert(varchar,[Fecha Registro],105) like '%" + valor + "%'" +
                                       " or [Sección Afectada] like '%" + valor + "%'" +
                                       " or [Acción Realizada] like '%" + valor + "%'" +
-                                      " or [Valor Original] like '%" + valor + "%'"+
+                                      " or [Valor Antiguo] like '%" + valor + "%'"+
                                       " or [Valor Nuevo] like '%" + valor + "%' )";
             }
 

@@ -89,9 +89,7 @@ namespace GestionRemuneraciones
             }
             finally
             {
-                // cn is still null if getConexion throws, and then Close would throw a
-                // NullReferenceException out of finally.
-                cn.Close();
+                if (cn != null) cn.Close();
             }
             return ex;
         }
@@ -158,7 +156,7 @@ namespace GestionRemuneraciones
             }
             finally
             {
-                cn.Close();
+                if (cn != null) cn.Close();
             }
             return ex;
         }
@@ -197,8 +195,7 @@ namespace GestionRemuneraciones
             }
             finally
             {
-                // Same as in the other methods: a null cn here throws out of finally.
-                cn.Close();
+                if (cn != null) cn.Close();
             }
             return ex;
         }

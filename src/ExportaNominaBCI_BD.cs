@@ -53,14 +53,15 @@ namespace GestionRemuneraciones
         private static DataTable consultar(string consulta, string empresa, string mes, string anio, string formaPago, string filtro_valor1, string filtro_valor2)
         {
             DataTable tabla = new DataTable();
-            SqlCommand command = new SqlCommand(consulta, S_ConexionBD.getConexion());
+            using SqlCommand command = new SqlCommand(consulta, S_ConexionBD.getConexion());
             command.Parameters.AddWithValue("@empresa", empresa ?? "");
             command.Parameters.AddWithValue("@mes", mes ?? "");
             command.Parameters.AddWithValue("@anio", anio ?? "");
             command.Parameters.AddWithValue("@formaPago", formaPago ?? "");
             command.Parameters.AddWithValue("@filtro_valor1", filtro_valor1 ?? "");
             command.Parameters.AddWithValue("@filtro_valor2", filtro_valor2 ?? "");
-            new SqlDataAdapter(command).Fill(tabla);
+            using SqlDataAdapter adaptador = new SqlDataAdapter(command);
+            adaptador.Fill(tabla);
             return tabla;
         }
     }

@@ -69,6 +69,7 @@ namespace GestionRemuneraciones
                     }//foreach que recorre los registros
                 }
             }catch{
+                throw new S_Excepcion("E", "Error al obtener los datos para el cuerpo");
             }
             return todas_las_lineas;
         }

@@ -152,7 +152,7 @@ namespace GestionRemuneraciones
 
             try
             {
-                SqlConnection con = Util.S_ConexionBD.getConexion();
+                using SqlConnection con = Util.S_ConexionBD.getConexion();
                 con.Open();
                 SqlCommand comando = new SqlCommand("delete from temp_afp",con);
                 comando.ExecuteNonQuery();
@@ -251,7 +251,7 @@ namespace GestionRemuneraciones
                 " ) as 'Gratificación', " +
                 " dbo.getBonificacion(l.corr_liquidacion,p.cod_empleado,'L') + dbo.getBonificacion(f.corr_liquidacion,p.cod_empleado,'F') as 'Bonificación', " +
 
-                " (select sum(valor) from detalle_liquidacion d, haber_descto h where d.cod_haber=h.cod_haber and " +
+                " (select isnull(sum(valor),0) from detalle_liquidacion d, haber_descto h where d.cod_haber=h.cod_haber and " +
                 " h.imponible='S' and d.cod_empleado=p.cod_empleado and d.corr_liquidacion = l.corr_liquidacion) + " +
                 " ( " +
                 "  (select isnull(sum(valor),0) from detalle_finiquito df, haber_descto h where df.cod_haber=h.cod_haber and " +
@@ -439,7 +439,7 @@ namespace GestionRemuneraciones
                            " (select direccion from lugar_trabajo where codigo_lugar_trabajo=p.codigo_lugar_trabajo), " +
                            " (select ciudad from ciudad where cod_ciudad=(select cod_ciudad from lugar_trabajo where codigo_lugar_trabajo=p.codigo_lugar_trabajo)), " +
                            " (select comuna from comuna where cod_comuna=(select cod_comuna from lugar_trabajo where codigo_lugar_trabajo=p.codigo_lugar_trabajo)) from person p, comuna c, lugar_trabajo lt " +
-                           " where ((datepart(month,p.fecha_termino) > datepart(month,getdate()) and datepart(year,p.fecha_termino)= datepart(year,getdate()) ) or p.fecha_termino is null) and " +
+                           " where (p.fecha_termino > dateadd(day,-1,getdate()) or p.fecha_termino is null) and " +
                            " p.codigo_lugar_trabajo=lt.codigo_lugar_trabajo and lt.cod_comuna=c.cod_comuna " + reservado +
                            filtro + " and p.cod_empresa=@cod_empresa order by p.supervisor,lt.codigo_lugar_trabajo, p.apellido_paterno, p.apellido_materno";
 

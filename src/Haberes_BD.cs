@@ -42,7 +42,7 @@ namespace GestionRemuneraciones
             }
             finally
             {
-                conn.Close();
+                if (conn != null) conn.Close();
             }
             return ejecutado;
         }
@@ -76,7 +76,7 @@ namespace GestionRemuneraciones
             }
             finally
             {
-                conn.Close();
+                if (conn != null) conn.Close();
             }
             return ejecutado;
         }

@@ -38,7 +38,7 @@ namespace GestionRemuneraciones
             }
             finally
             {
-                conn.Close();
+                if (conn != null) conn.Close();
             }
             return ejecutado;
         }
@@ -71,7 +71,7 @@ namespace GestionRemuneraciones
             }
             finally
             {
-                conn.Close();
+                if (conn != null) conn.Close();
             }
             return ejecutado;
         }
@@ -103,7 +103,7 @@ namespace GestionRemuneraciones
             }
             finally
             {
-                conn.Close();
+                if (conn != null) conn.Close();
             }
             return ejecutado;
         }

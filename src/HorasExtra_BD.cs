@@ -36,7 +36,7 @@ namespace GestionRemuneraciones
             }
             finally
             {
-                conn.Close();
+                if (conn != null) conn.Close();
             }
             return ejecutado;
         }
@@ -72,7 +72,7 @@ namespace GestionRemuneraciones
             }
             finally
             {
-                conn.Close();
+                if (conn != null) conn.Close();
             }
             return ejecutado;
         }

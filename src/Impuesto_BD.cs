@@ -47,7 +47,7 @@ namespace GestionRemuneraciones
             }
             finally
             {
-                conexion.Close();
+                if (conexion != null) conexion.Close();
             }
 
 
@@ -95,7 +95,7 @@ namespace GestionRemuneraciones
             }
             finally
             {
-                conexion.Close();
+                if (conexion != null) conexion.Close();
             }
 
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Data;
 using System.Data.SqlClient;
 using Util;
 using System.Windows.Forms;
@@ -51,7 +52,7 @@ namespace GestionRemuneraciones
             }
             finally
             {
-                conexion.Close();
+                if (conexion != null) conexion.Close();
             }
 
 
@@ -83,6 +84,15 @@ namespace GestionRemuneraciones
                 conexion.Close();
                 
                 EliminaLicenciaAusencia(cod_empleado, ingreso);
+
+                // Las ausencias y movimientos no dicen de qué licencia son: se vuelven a agregar los de las otras licencias con la misma fecha de ingreso
+                DataTable otras = new DataTable();
+                da = new SqlCommand("select convert(varchar,fecha_inicio,105), convert(varchar,fecha_termino,105), dias from licencia where cod_empleado=@cod_empleado and fecha_ingreso=@ingreso;", conexion);
+                da.Parameters.AddWithValue("@cod_empleado", cod_empleado);
+                da.Parameters.AddWithValue("@ingreso", ingreso);
+                new SqlDataAdapter(da).Fill(otras);
+                foreach (DataRow otra in otras.Rows)
+                    InsertaLicenciaAusencia(cod_empleado, otra[0].ToString(), otra[1].ToString(), otra[2].ToString(), ingreso);
                 
                 estado = true;
             }
@@ -98,7 +108,7 @@ namespace GestionRemuneraciones
             }
             finally
             {
-                conexion.Close();
+                if (conexion != null) conexion.Close();
             }
 
             return estado;
@@ -422,6 +432,7 @@ namespace GestionRemuneraciones
             {
                 Console.Write(ex.Message);
                 MessageBox.Show("Se produjo un error mientras se agregaba la ausencia por licencia\nRevise que las ausencias por licencias para este empleado estén correctas", "Posible problema con ausencia", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                throw new Exception("La licencia quedó sin todas sus ausencias por licencia", ex);
             }
             finally
             {
@@ -449,7 +460,7 @@ namespace GestionRemuneraciones
 
                 conexion.Open();
                 da = new SqlCommand("delete from movimiento where cod_empleado=@cod_empleado" + 
-                                                " and fecha_ingreso=@fecha_ingreso;", conexion);
+                                                " and fecha_ingreso=@fecha_ingreso and codigo_movimiento=3;", conexion);
                 da.Parameters.AddWithValue("@cod_empleado", cod_empleado);
                 da.Parameters.AddWithValue("@fecha_ingreso", fecha_ingreso);
 
@@ -460,8 +471,12 @@ namespace GestionRemuneraciones
             catch 
             {
                 MessageBox.Show("No se pueden eliminar las ausencias por licencias y/o movimientos del personal", "Error al eliminar las ausencias por licencias", MessageBoxButtons.OK,MessageBoxIcon.Error);
+                throw;
             }
-            
+            finally
+            {
+                if (conexion != null) conexion.Close();
+            }
         }
     }
 }

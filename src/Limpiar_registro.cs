@@ -69,7 +69,7 @@ namespace GestionRemuneraciones
                 }
                 finally
                 {
-                    conexion.Close();
+                    if (conexion != null) conexion.Close();
                 }
             }
             else
@@ -93,7 +93,7 @@ namespace GestionRemuneraciones
                 }
                 finally
                 {
-                    conexion.Close();
+                    if (conexion != null) conexion.Close();
                 }
                 
             }

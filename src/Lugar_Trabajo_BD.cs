@@ -71,7 +71,7 @@ namespace GestionRemuneraciones
         }
         finally
         {
-            conexion.Close();
+            if (conexion != null) conexion.Close();
         }
         return paso;
         }
@@ -120,7 +120,7 @@ namespace GestionRemuneraciones
         }
         finally
         {
-            conexion.Close();
+            if (conexion != null) conexion.Close();
         }
         return paso;
         }
@@ -190,7 +190,7 @@ namespace GestionRemuneraciones
         }
         finally
         {
-            conexion.Close();
+            if (conexion != null) conexion.Close();
         }
         return paso;
         }
@@ -422,7 +422,7 @@ namespace GestionRemuneraciones
 		finally
 		{
 		if (conexion!=null)
-			conexion.Close();
+			if (conexion != null) conexion.Close();
 		}
 	}
 	}

@@ -159,9 +159,9 @@ namespace GestionRemuneraciones
 
             //Detalle         
             float centroPag = xLeftMargin + (rectEnc.Right - rectEnc.Left) * 0.5f;
-            StringFormat format_centrado = new StringFormat();
-            StringFormat format_izq = new StringFormat();
-            StringFormat format_der = new StringFormat();
+            using StringFormat format_centrado = new StringFormat();
+            using StringFormat format_izq = new StringFormat();
+            using StringFormat format_der = new StringFormat();
 
             format_centrado.Alignment = StringAlignment.Center;
             format_izq.Alignment = StringAlignment.Near;
@@ -169,7 +169,7 @@ namespace GestionRemuneraciones
 
             PosicionY = rectEnc.Top;            
 
-            Font fuenteNegrita = new Font(this.printFont.Name, this.printFont.Size, FontStyle.Bold);
+            using Font fuenteNegrita = new Font(this.printFont.Name, this.printFont.Size, FontStyle.Bold);
 
             e.Graphics.DrawString("" + this.enc_empresa, this.printFont, Brushes.Black, rectEnc, format_izq);
             e.Graphics.DrawString("MES: " + this.enc_mes + "     AÑO: " + this.enc_anio, this.printFont, Brushes.Black, rectEnc, format_der);
@@ -186,17 +186,14 @@ namespace GestionRemuneraciones
             string vendedor=null, vencimiento=null;
 
             // Columns 34 and 35 are read in this block, so every row needs at least 36 columns, or
-            // the header keeps stale values.
+            // the header keeps stale values. A null cell is read as "".
             try
             {
-                // Any missing column or null cell throws here and is swallowed. The header then
-                // prints whatever values the previous page left in these fields, while vendedor
-                // and vencimiento stay null.
-                this.enc_codigo_empleado = this.datos_cuerpo[this.contador, 0].ToString();
-                this.enc_nombre_empleado = this.datos_cuerpo[this.contador, 1].ToString();
-                this.enc_rut_empleado = this.datos_cuerpo[this.contador, 2].ToString();
-                vendedor = this.datos_cuerpo[this.contador, 34].ToString();
-                vencimiento = this.datos_cuerpo[this.contador, 35].ToString();
+                this.enc_codigo_empleado = this.datos_cuerpo[this.contador, 0] ?? "";
+                this.enc_nombre_empleado = this.datos_cuerpo[this.contador, 1] ?? "";
+                this.enc_rut_empleado = this.datos_cuerpo[this.contador, 2] ?? "";
+                vendedor = this.datos_cuerpo[this.contador, 34] ?? "";
+                vencimiento = this.datos_cuerpo[this.contador, 35] ?? "";
             }
             catch
             {
@@ -251,42 +248,42 @@ namespace GestionRemuneraciones
             PosicionY = rectCuerpo.Top;
 
             // All values for one page are read before anything is drawn, and column 39 is the
-            // highest index. A row with fewer than 40 columns, or any null cell, throws before the
-            // first DrawString, so the whole body stays blank inside its box.
+            // highest index. A row with fewer than 40 columns throws before the first DrawString,
+            // so the whole body stays blank inside its box; a null cell is read as "".
             try
             {
-                this.cue_monto_sueldo_base = this.datos_cuerpo[this.contador, 3].ToString();
-                this.cue_nro_dias_no_trabajados = this.datos_cuerpo[this.contador, 4].ToString();
-                this.cue_monto_dias_no_trabajdos = this.datos_cuerpo[this.contador, 5].ToString();
-                this.cue_monto_total_sueldo = this.datos_cuerpo[this.contador, 6].ToString();
-                this.cue_nro_horas_extra = this.datos_cuerpo[this.contador, 7].ToString();
-                this.cue_monto_horas_extra = this.datos_cuerpo[this.contador, 8].ToString();
-                this.cue_monto_bonificacion = this.datos_cuerpo[this.contador, 9].ToString();
-                this.cue_monto_aguinaldo_18sep = this.datos_cuerpo[this.contador, 10].ToString();
-                this.cue_monto_total_ganado = this.datos_cuerpo[this.contador, 11].ToString();
-                this.cue_monto_viatico = this.datos_cuerpo[this.contador, 12].ToString();
-                this.cue_monto_asig_familiar = this.datos_cuerpo[this.contador, 13].ToString();
-                this.cue_monto_asig_familiar_retro = this.datos_cuerpo[this.contador, 14].ToString();
-                this.cue_monto_bono_ley18279 = this.datos_cuerpo[this.contador, 15].ToString();
-                this.cue_monto_movilizacion = this.datos_cuerpo[this.contador, 16].ToString();
-                this.cue_monto_total_haberes = this.datos_cuerpo[this.contador, 17].ToString();
-                this.cue_porcentaje_afp = this.datos_cuerpo[this.contador, 18].ToString();
-                this.cue_nombre_afp = this.datos_cuerpo[this.contador, 19].ToString().ToUpper();
-                this.cue_monto_afp = this.datos_cuerpo[this.contador, 20].ToString();
-                this.cue_monto_cotiz_voluntaria = this.datos_cuerpo[this.contador, 21].ToString();
-                this.cue_nombre_isapre = this.datos_cuerpo[this.contador, 22].ToString().ToUpper();
-                this.cue_monto_isapre = this.datos_cuerpo[this.contador, 23].ToString();
-                this.cue_monto_cta_ahorro = this.datos_cuerpo[this.contador, 24].ToString();
-                this.cue_monto_imp_unico_trabajador = this.datos_cuerpo[this.contador, 25].ToString();
-                this.cue_monto_otros_descuentos = this.datos_cuerpo[this.contador, 26].ToString();
-                this.cue_monto_descuentos_legales = this.datos_cuerpo[this.contador, 27].ToString();
-                this.cue_monto_total_liquido = this.datos_cuerpo[this.contador, 28].ToString();
-                this.cue_monto_anticipos = this.datos_cuerpo[this.contador, 29].ToString();
-                this.cue_monto_reten_judicial = this.datos_cuerpo[this.contador, 30].ToString();
-                this.cue_monto_creditos = this.datos_cuerpo[this.contador, 31].ToString();
-                this.cue_monto_total_descuentos = this.datos_cuerpo[this.contador, 32].ToString();
-                this.cue_monto_a_pagar = this.datos_cuerpo[this.contador, 33].ToString();
-                this.cue_descto_celular = this.datos_cuerpo[this.contador, 39].ToString();
+                this.cue_monto_sueldo_base = this.datos_cuerpo[this.contador, 3] ?? "";
+                this.cue_nro_dias_no_trabajados = this.datos_cuerpo[this.contador, 4] ?? "";
+                this.cue_monto_dias_no_trabajdos = this.datos_cuerpo[this.contador, 5] ?? "";
+                this.cue_monto_total_sueldo = this.datos_cuerpo[this.contador, 6] ?? "";
+                this.cue_nro_horas_extra = this.datos_cuerpo[this.contador, 7] ?? "";
+                this.cue_monto_horas_extra = this.datos_cuerpo[this.contador, 8] ?? "";
+                this.cue_monto_bonificacion = this.datos_cuerpo[this.contador, 9] ?? "";
+                this.cue_monto_aguinaldo_18sep = this.datos_cuerpo[this.contador, 10] ?? "";
+                this.cue_monto_total_ganado = this.datos_cuerpo[this.contador, 11] ?? "";
+                this.cue_monto_viatico = this.datos_cuerpo[this.contador, 12] ?? "";
+                this.cue_monto_asig_familiar = this.datos_cuerpo[this.contador, 13] ?? "";
+                this.cue_monto_asig_familiar_retro = this.datos_cuerpo[this.contador, 14] ?? "";
+                this.cue_monto_bono_ley18279 = this.datos_cuerpo[this.contador, 15] ?? "";
+                this.cue_monto_movilizacion = this.datos_cuerpo[this.contador, 16] ?? "";
+                this.cue_monto_total_haberes = this.datos_cuerpo[this.contador, 17] ?? "";
+                this.cue_porcentaje_afp = this.datos_cuerpo[this.contador, 18] ?? "";
+                this.cue_nombre_afp = (this.datos_cuerpo[this.contador, 19] ?? "").ToUpper();
+                this.cue_monto_afp = this.datos_cuerpo[this.contador, 20] ?? "";
+                this.cue_monto_cotiz_voluntaria = this.datos_cuerpo[this.contador, 21] ?? "";
+                this.cue_nombre_isapre = (this.datos_cuerpo[this.contador, 22] ?? "").ToUpper();
+                this.cue_monto_isapre = this.datos_cuerpo[this.contador, 23] ?? "";
+                this.cue_monto_cta_ahorro = this.datos_cuerpo[this.contador, 24] ?? "";
+                this.cue_monto_imp_unico_trabajador = this.datos_cuerpo[this.contador, 25] ?? "";
+                this.cue_monto_otros_descuentos = this.datos_cuerpo[this.contador, 26] ?? "";
+                this.cue_monto_descuentos_legales = this.datos_cuerpo[this.contador, 27] ?? "";
+                this.cue_monto_total_liquido = this.datos_cuerpo[this.contador, 28] ?? "";
+                this.cue_monto_anticipos = this.datos_cuerpo[this.contador, 29] ?? "";
+                this.cue_monto_reten_judicial = this.datos_cuerpo[this.contador, 30] ?? "";
+                this.cue_monto_creditos = this.datos_cuerpo[this.contador, 31] ?? "";
+                this.cue_monto_total_descuentos = this.datos_cuerpo[this.contador, 32] ?? "";
+                this.cue_monto_a_pagar = this.datos_cuerpo[this.contador, 33] ?? "";
+                this.cue_descto_celular = this.datos_cuerpo[this.contador, 39] ?? "";
 
             
                 // A line is printed only when its amount is neither "0" nor "". The comparison is
@@ -379,7 +376,7 @@ namespace GestionRemuneraciones
                 {
                     // Column 38 chooses the label only: "0" prints AGUINALDO and any other value
                     // prints GRATIFICACIÓN, using the same amount from column 10.
-                    if (this.datos_cuerpo[this.contador, 38].ToString().Equals("0"))
+                    if ((this.datos_cuerpo[this.contador, 38] ?? "").Equals("0"))
                     {
                         e.Graphics.DrawString("AGUINALDO", this.printFont, Brushes.Black, posX, PosicionY);
                     }
@@ -497,7 +494,7 @@ namespace GestionRemuneraciones
 
             PosicionY = rectPie.Top;
             // Despite its name, this font is underlined, not bold.
-            Font fuenteNegrita = new Font(this.printFont.Name, this.printFont.Size, FontStyle.Underline);
+            using Font fuenteNegrita = new Font(this.printFont.Name, this.printFont.Size, FontStyle.Underline);
             e.Graphics.DrawString("Certifico que he recibido de " + this.pie_empresa +
                 " la suma indicada a", this.printFont, Brushes.Black, xLeftMargin, PosicionY);
             PosicionY += altoLetra;
@@ -520,10 +517,10 @@ namespace GestionRemuneraciones
 
                 // A missing column 36 or 37 skips the rest of this block, but contador still
                 // advances below, so pagination does not stall.
-                e.Graphics.DrawString("NOTA: " + this.datos_cuerpo[this.contador, 36].ToString().ToUpper(), this.printFont, Brushes.Black, rectNotas);
+                e.Graphics.DrawString("NOTA: " + (this.datos_cuerpo[this.contador, 36] ?? "").ToUpper(), this.printFont, Brushes.Black, rectNotas);
                 PosicionY += altoLetra*3+10;
 
-                e.Graphics.DrawString("PAGO CON TARJETA BANCARIA: " + this.datos_cuerpo[this.contador, 37].ToString().ToUpper(), this.printFont, Brushes.Black, rectPie.Left, PosicionY);
+                e.Graphics.DrawString("PAGO CON TARJETA BANCARIA: " + (this.datos_cuerpo[this.contador, 37] ?? "").ToUpper(), this.printFont, Brushes.Black, rectPie.Left, PosicionY);
                 PosicionY += altoLetra;
             } catch 
             {                

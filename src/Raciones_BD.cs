@@ -156,7 +156,7 @@ namespace GestionRemuneraciones
             }
             finally
             {
-                conn.Close();
+                if (conn != null) conn.Close();
             }
             return exito;
         }
@@ -222,7 +222,7 @@ namespace GestionRemuneraciones
             }
             finally
             {
-                conn.Close();
+                if (conn != null) conn.Close();
             }
             return exito;
         }

@@ -24,7 +24,7 @@ namespace GestionRemuneraciones
 
                     //Leer todas las lineas del archivo CSV
                     List<string> csvData = new List<string>();
-                    StreamReader reader = new StreamReader(fileName, encoding);
+                    using StreamReader reader = new StreamReader(fileName, encoding);
                     string linea;
                     for (linea = reader.ReadLine(); linea != null; linea = reader.ReadLine())
                     {
@@ -112,9 +112,10 @@ namespace GestionRemuneraciones
         public void ExportarCSV(string consulta,string tabla, string separador, string delimitador, SqlConnection conexion)
         {
             string archivo = Path.Combine(Path.GetTempPath(), tabla + ".csv");
+            Barra_progreso barra = null;
             try
             {
-                Barra_progreso barra = new Barra_progreso("Por favor espere un momento...");
+                barra = new Barra_progreso("Por favor espere un momento...");
                 barra.setMaximo(4);
                 barra.Show();
                 barra.aumentarBarra();
@@ -154,6 +155,8 @@ namespace GestionRemuneraciones
             }
             catch (Exception)
             {
+                if (barra != null) barra.Dispose();
+                throw new Exception("No se puede exportar el archivo CSV");
             }
         }
         private void Abrir(string archivo)
@@ -248,11 +251,13 @@ namespace GestionRemuneraciones
                 else
                     MessageBox.Show("Error al obtener la información,\nNumero de error:"+eSql.Number, "Error:"+eSql.Number, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Console.Write(eSql.Message);
+                throw;
             }
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
                 MessageBox.Show("Error al obtener la informacion de la base de datos", "Error de BD", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                throw;
             }
             return ds;
         }

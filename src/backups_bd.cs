@@ -42,7 +42,7 @@ namespace GestionRemuneraciones
                  // why the position is needed.
                  ruta = " ALTER DATABASE " + Identificador(base_datos) + " SET SINGLE_USER with ROLLBACK IMMEDIATE "+
                     " BACKUP DATABASE " + Identificador(base_datos) + " "+
-		            " TO  DISK = N'"+Literal(destino)+"' WITH NOFORMAT, NOINIT,  NAME = N'"+Literal(ruta)+"', "+
+		            " TO  DISK = N'"+Literal(destino)+"' WITH NOFORMAT, NOINIT,  NAME = N'"+Literal(base_datos)+"', "+
                     " SKIP, NOREWIND, NOUNLOAD,  STATS = 10, CHECKSUM " +
                     " declare @backupSetId as int select @backupSetId = position from msdb..backupset where database_name=N'"+ Literal(base_datos) + "' and backup_set_id=(select max(backup_set_id) from msdb..backupset where database_name=N'"+ Literal(base_datos) + "' ) if @backupSetId is null begin raiserror(N'Error de comprobación. No se encuentra la información de copia de seguridad para la base de datos ''" + Literal(base_datos) + "''.', 16, 1) end "+
                     " RESTORE VERIFYONLY FROM  DISK = N'"+Literal(destino)+"' WITH  FILE = @backupSetId,  NOUNLOAD,  NOREWIND "+
@@ -65,23 +65,31 @@ namespace GestionRemuneraciones
                     MessageBox.Show("Ocurró un error al respaldar la base de datos", "Error al respaldar", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                }
                 // The connection is reopened so the database can be put back in multi user mode
-                // even after the batch failed midway.
-                conexion.Close();
-                conexion.Open();
-                //sino cierra la base de datos no te permite editar los datos
-                SqlCommand comando2 = new SqlCommand("ALTER DATABASE "+Identificador(base_datos)+" SET MULTI_USER with ROLLBACK IMMEDIATE", conexion);
-                comando2.ExecuteNonQuery();
+                // even after the batch failed midway; when it can't be opened there is nothing to undo.
+                try
+                {
+                    conexion.Close();
+                    conexion.Open();
+                    //sino cierra la base de datos no te permite editar los datos
+                    SqlCommand comando2 = new SqlCommand("ALTER DATABASE "+Identificador(base_datos)+" SET MULTI_USER with ROLLBACK IMMEDIATE", conexion);
+                    comando2.ExecuteNonQuery();
+                }
+                catch (Exception) { }
 
                 
                               
             }
             catch (Exception oException) {
                 MessageBox.Show("Ocurró un error al respaldar la base de datos", "Error al respaldar", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                conexion.Close();
-                conexion.Open();
-                //sino cierra la base de datos no te permite editar los datos
-                SqlCommand comando2 = new SqlCommand("ALTER DATABASE " + Identificador(base_datos) + " SET MULTI_USER with ROLLBACK IMMEDIATE", conexion);
-                comando2.ExecuteNonQuery();
+                try
+                {
+                    conexion.Close();
+                    conexion.Open();
+                    //sino cierra la base de datos no te permite editar los datos
+                    SqlCommand comando2 = new SqlCommand("ALTER DATABASE " + Identificador(base_datos) + " SET MULTI_USER with ROLLBACK IMMEDIATE", conexion);
+                    comando2.ExecuteNonQuery();
+                }
+                catch (Exception) { }
 
                 
 
@@ -105,9 +113,10 @@ namespace GestionRemuneraciones
             // connection is using it.
             String  ruta = "Use Master;";
             ruta += "ALTER DATABASE " + Identificador(base_datos) + " SET SINGLE_USER with ROLLBACK IMMEDIATE;";
-            // REPLACE overwrites the existing database, and FILE = 1 always restores the first
-            // backup set in the file, not the newest appended one.
-            ruta += "RESTORE DATABASE " + Identificador(base_datos) + " FROM  DISK = N'" + Literal(origen) + "' WITH  FILE = 1,  NOUNLOAD,  REPLACE,  STATS = 10;";
+            // REPLACE overwrites the existing database, and FILE is the newest backup set that msdb
+            // knows in this file, because each backup is appended to it.
+            ruta += "declare @backupSetId as int select @backupSetId = isnull(max(s.position), 1) from msdb..backupset s, msdb..backupmediafamily f where s.media_set_id = f.media_set_id and f.physical_device_name = N'" + Literal(origen) + "';";
+            ruta += "RESTORE DATABASE " + Identificador(base_datos) + " FROM  DISK = N'" + Literal(origen) + "' WITH  FILE = @backupSetId,  NOUNLOAD,  REPLACE,  STATS = 10;";
             ruta += "ALTER DATABASE " + Identificador(base_datos) + " SET MULTI_USER with ROLLBACK IMMEDIATE";
 
 
@@ -130,11 +139,15 @@ namespace GestionRemuneraciones
                 // the generic message.
                 MessageBox.Show(oSQLexception.ToString(), oSQLexception.Number.ToString());
                 MessageBox.Show("Ocurrió un error al restaurar la base de datos", "Error al restaurar", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                conexion.Close();
-                conexion.Open();
-                //sino cierra la base de datos no te permite editar los datos
-                SqlCommand comando2 = new SqlCommand("ALTER DATABASE " + Identificador(base_datos) + " SET MULTI_USER with ROLLBACK IMMEDIATE", conexion);
-                comando2.ExecuteNonQuery();
+                try
+                {
+                    conexion.Close();
+                    conexion.Open();
+                    //sino cierra la base de datos no te permite editar los datos
+                    SqlCommand comando2 = new SqlCommand("ALTER DATABASE " + Identificador(base_datos) + " SET MULTI_USER with ROLLBACK IMMEDIATE", conexion);
+                    comando2.ExecuteNonQuery();
+                }
+                catch (Exception) { }
 
 
 

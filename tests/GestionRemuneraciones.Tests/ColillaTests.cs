@@ -34,6 +34,7 @@ namespace GestionRemuneraciones.Tests
             string[][] filas = { Fila("501", "PEREZ SOTO JUAN", "40000", "0"), Fila("502", "ROJAS DIAZ ANA", "0", "1") };
             string[,] datos = new string[2, 40];
             for (int i = 0; i < 2; i++) for (int j = 0; j < 40; j++) datos[i, j] = filas[i][j];
+            datos[1, 0] = datos[1, 26] = null;
             string carpeta = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
             DateTime inicio = DateTime.Now.AddSeconds(-1);
 
@@ -62,6 +63,8 @@ namespace GestionRemuneraciones.Tests
             Assert.Contains("HORAS EXTRAORDINAR", hoja1);
             Assert.Contains("AGUINALDO", hoja1);
             Assert.Contains("ROJAS DIAZ ANA", hoja2);
+            Assert.DoesNotContain("PEREZ", hoja2);
+            Assert.Contains("A PAGAR $ 462800", hoja2);
             Assert.DoesNotContain("HORAS EXTRAORDINAR", hoja2);
             Assert.Contains("GRATIFICACIÓN", hoja2);
             Assert.Contains("$ 555000", hoja2);

@@ -33,7 +33,7 @@ namespace GestionRemuneraciones.Tests
                 Ejecutar("insert into apv values (@p0, '1', @p1, 'AFP', @p2)", i, "Apv " + i, i == 701);
                 Ejecutar("insert into haber_descto (cod_haber, descripcion, tipo) values (@p0, @p1, 'H')", i, "Haber " + i);
                 Ejecutar("insert into asignacion_familiar values (@p0, 0, 100, @p0)", i);
-                Ejecutar("insert into departamento values (@p0, @p1)", i, "Depto " + i);
+                Ejecutar("insert into departamento values (@p0, @p1, @p2)", i, "Depto " + i, i == 701);
                 Ejecutar("insert into jornada values (@p0, @p1)", i, "Jornada " + i);
                 Ejecutar("insert into horario values (@p0, 701, @p1, '08:00-17:00')", i, "Horario " + i);
                 Ejecutar("insert into region values (@p0, @p1)", i, "Región " + i);
@@ -79,6 +79,7 @@ namespace GestionRemuneraciones.Tests
             Assert.Equal(new[] { "701" }, Columna(new BD_AFP().GetAFP("10.5", "Cualquiera", " and [Código AFP] between 701 and 702", "", true, false)));
             Assert.Equal(new[] { "701", "702" }, Columna(new BD_Salud().GetSalud("Salud 70", "Cualquiera", "", "", false, false)));
             Assert.Equal(new[] { "701" }, Columna(new BD_APV().GetAPV("Apv", "Cualquiera", true, " and [Código APV] between 701 and 799", "", true)));
+            Assert.Equal(new[] { "701" }, Columna(new BD_Departamento().GetDepartamentos("Depto 70", "Cualquiera", true, "", true)));
             Assert.Equal(200, new BD_Personal().GetAtributos("701", "Código Empleado", "", "", true).Rows.Count);
             Assert.Equal(210, new BD_Personal().GetAtributos("701", "Código Empleado", "", "[Valor] desc", false).Rows.Count);
             Assert.Equal(new[] { "Cargo 702", "Cargo 701" }, Columna(new BD_Cargo().GetCargos("", "", " and [Código Cargo] between 701 and 702", "[Cargo] desc", false), 1));

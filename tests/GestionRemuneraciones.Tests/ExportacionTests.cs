@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using Util;
@@ -49,9 +51,14 @@ namespace GestionRemuneraciones.Tests
             Assert.Equal(new[] { "COD_BANCO,DESCRIPCIÓN,VIGENTE,", "741,Banco Año,True,", "742,Otro,False," }, Leer(ruta + ".csv"));
 
             File.Delete(archivo);
-            Assert.Contains(Dialogos.Cerrar(() => new S_Import_Export_CSV().ExportarCSV("select * from tabla_741", "bancos741", ";", "", S_ConexionBD.getConexion())),
+            Exception e = null;
+            Assert.Contains(Dialogos.Cerrar(() => e = Assert.ThrowsAny<Exception>(() => new S_Import_Export_CSV().ExportarCSV("select * from tabla_741", "bancos741", ";", "", S_ConexionBD.getConexion()))),
                 m => m.Contains("Error al obtener la información"));
+            Assert.Equal("No se puede exportar el archivo CSV", e.Message);
             Assert.False(File.Exists(archivo));
+            Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is Barra_progreso);
+            Assert.Contains(Dialogos.Cerrar(() => Assert.Throws<System.Data.SqlClient.SqlException>(() => new S_Import_Export_CSV().ExportaryGuardar(ruta, "select * from tabla_741", "banco", ","))),
+                m => m.Contains("Error al obtener la información"));
         }
     }
 }

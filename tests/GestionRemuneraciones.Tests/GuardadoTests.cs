@@ -108,8 +108,8 @@ namespace GestionRemuneraciones.Tests
         {
             new BD_Personal().SetPersonal(Persona("Juan"));
             Func<short, decimal, Obj_Personal> atributo = (h, v) => new Obj_Personal { CodPersonal = 711, CodHaber = h, ValorHaberDescuento = v };
-            new BD_Personal().SetAtributos(new List<Obj_Personal> { atributo(1200, 15000), atributo(1300, 1) });
-            new BD_Personal().SetAtributos(new List<Obj_Personal> { atributo(1200, 20000.5m), atributo(2000, -300) });
+            new BD_Personal().SetAtributos(711, new List<Obj_Personal> { atributo(1200, 15000), atributo(1300, 1) });
+            new BD_Personal().SetAtributos(711, new List<Obj_Personal> { atributo(1200, 20000.5m), atributo(2000, -300) });
 
             DataGridView grilla = new DataGridView { ColumnCount = 4 };
             new GH_Personal().setDTAtributos(grilla, new BD_Personal().GetAtributos("711", "Código Empleado", "", "[Código Haber]", true));
@@ -117,9 +117,12 @@ namespace GestionRemuneraciones.Tests
                 .Select(r => r.Cells[0].Value + " " + r.Cells[1].Value + " " + r.Cells[3].Value));
             Assert.Equal(4, Valor("select count(*) from registro where seccion='Atributos' and codigo='711'"));
 
-            Exception e = Assert.Throws<Exception>(() => new BD_Personal().SetAtributos(new List<Obj_Personal> { atributo(1200, 1), atributo(1200, 2) }));
+            Exception e = Assert.Throws<Exception>(() => new BD_Personal().SetAtributos(711, new List<Obj_Personal> { atributo(1200, 1), atributo(1200, 2) }));
             Assert.Equal("El atributo del empleado ya existe!", e.Message);
             Assert.Equal(2, Valor("select count(*) from atributos where cod_empleado=711"));
+
+            new BD_Personal().SetAtributos(711, new List<Obj_Personal>());
+            Assert.Equal(0, Valor("select count(*) from atributos where cod_empleado=711"));
         }
     }
 }

@@ -17,6 +17,7 @@ namespace GestionRemuneraciones.Tests
             Assert.Equal(2, dt.Rows.Count);
             Assert.Equal("DESCRIPCION", dt.Columns[1].ColumnName);
             Assert.Equal("Liceo B", dt.Rows[1][1]);
+            File.OpenWrite(archivo).Dispose();
         }
 
         [Fact]

@@ -53,9 +53,9 @@ namespace GestionRemuneraciones.Tests
             Assert.StartsWith("602|ALVAREZ DIAZ MARIA|9876543-2|PEREZ SOTO JUAN ANDRES|CASA MATRIZ|", Filas(liquidaciones)[2]);
             Assert.Equal("603,604", Columna(informes.getLiquidacionSueldo("6", "2023", " and p.codigo_lugar_trabajo=602", "601", false, "Sólo Liquidaciones"), 0));
 
-            // 603 terminó en 2023 y 604 termina en 2099: la ficha sólo lista a quien sigue vigente este año.
+            // 603 terminó en 2023 y 604 termina en 2099: la ficha lista a quien sigue vigente.
             string[] fichas = Filas(informes.getFichaIngreso("", "", "601"));
-            Assert.Equal(new[] { "601", "602" }, fichas.Select(f => f.Split('|')[0]));
+            Assert.Equal(new[] { "601", "602", "604" }, fichas.Select(f => f.Split('|')[0]));
             Assert.Equal("601|PEREZ|SOTO|JUAN|ANDRES|12345678-5|20-01-1980|CASADO|CALLE PEREZ 601|601|COMUNA UNO|CIUDAD SIETE|221234567||N|N|S|01-03-2015||INDEFINIDO"
                 + "|CAJERO||500000|AFP SIETE|10000||FONASA|0|COMPLETA|12345-5|30000,00|CASA MATRIZ|AVENIDA UNO 100|CIUDAD SIETE|COMUNA UNO", fichas[0]);
             Assert.Contains("|JUAN ANDRES PEREZ SOTO|500000|AFP SIETE|10000||ISAPRE SIETE|3|", fichas[1]);

@@ -38,6 +38,15 @@ namespace GestionRemuneraciones.Tests
             Assert.Equal("6:04-06-2024/08-06-2024", Movimientos());
             Assert.Equal(1, Valor("select count(*) from licencia where cod_empleado=801"));
 
+            // Otra licencia y otro movimiento con la misma fecha de ingreso que la de junio quedan al borrar esta.
+            Assert.True(bd.InsertarDatos("801", "1", "12-06-2024", "14-06-2024", "3", "10-06-2024"));
+            Ejecutar("insert into movimiento values (801, 2024, 6, 1, '01-06-2024', null, '10-06-2024')");
+            Assert.True(bd.EliminarDatos("801", "1", "12-06-2024", "14-06-2024", "3", "10-06-2024"));
+            Assert.Equal(1, Valor("select count(*) from movimiento where cod_empleado=801 and codigo_movimiento=1"));
+            Ejecutar("delete from movimiento where cod_empleado=801 and codigo_movimiento=1");
+            Assert.Equal("6:5:10-06-2024", Ausencias());
+            Assert.Equal("6:04-06-2024/08-06-2024", Movimientos());
+
             // Cruza el fin de año, ingresada en enero: los 22 días van en enero.
             Assert.True(bd.InsertarDatos("801", "1", "20-12-2023", "10-01-2024", "22", "05-01-2024"));
             // Pasa por febrero de 2025 y termina el 1 de marzo (11 + 30 + 28 + 1).

@@ -62,6 +62,9 @@ namespace GestionRemuneraciones.Tests
             Assert.Equal(new[] { "Error: Eror al obtener los datos para el encabezado" },
                 Dialogos.Cerrar(() => malo = bch.getEncabezado("SIETE A UNO", "123", "45", "NOMINA", "31-02-2023", "2000000", "N", "PAGO")));
             Assert.Equal("", malo);
+
+            Assert.Equal(new[] { "Error: Error al obtener los datos para el cuerpo" }, Dialogos.Cerrar(() => Assert.ThrowsAny<Exception>(() =>
+                bch.getCuerpo("SIETE A UNO", "", "123", "45", "NOMINA", "30-06-2023", "2000000", "N", "PAGO", "01", "12", "001", "REM", "0", "1", "N", "JUNIO", "2023", "", false))));
         }
     }
 }

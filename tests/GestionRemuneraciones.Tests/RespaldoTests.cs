@@ -46,6 +46,11 @@ namespace GestionRemuneraciones.Tests
             Assert.StartsWith("3201: ", mensajes[0]);
             Assert.Equal("Error al restaurar: Ocurrió un error al restaurar la base de datos", mensajes[1]);
             Assert.NotNull(Valor("select count(*) from haber_descto"));
+
+            new BD_Util().Desconectar();
+            mensajes = Dialogos.Cerrar(() => creado = respaldo.CrearCopiaSeguridad("/tmp/respaldo_5xx.bak", BaseDatos));
+            Assert.False(creado);
+            Assert.Equal(new[] { "Error al respaldar: Ocurró un error al respaldar la base de datos" }, mensajes);
         }
     }
 }
