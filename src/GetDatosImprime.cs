@@ -46,7 +46,6 @@ namespace GestionRemuneraciones
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "Ocurrió un Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                datos = null;
                 return null;
             }
         }

@@ -127,7 +127,6 @@ namespace GestionRemuneraciones
 
                  cod_empleado = long.Parse(cod_empleado).ToString();
 
-                 DateTime Actual = DateTime.ParseExact(Consultas_Genericas_BD.Consultas_1_Dimension("select convert(varchar,getdate(),105)").ToArray().GetValue(0).ToString(), "dd-MM-yyyy", null);
                  DateTime TInicio = DateTime.ParseExact(inicio, "dd-MM-yyyy", null);
                  DateTime TTermino = DateTime.ParseExact(termino, "dd-MM-yyyy", null);
                  DateTime Ingreso = DateTime.ParseExact(ingreso, "dd-MM-yyyy", null);

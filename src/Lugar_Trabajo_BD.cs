@@ -232,7 +232,7 @@ namespace GestionRemuneraciones
 						{
 							// The parse is used only to check the value. The value itself is not
 							// used.
-							int a=int.Parse(cod_lug_tra);
+							int.Parse(cod_lug_tra);
 						}
 						catch
 						{
@@ -247,7 +247,7 @@ namespace GestionRemuneraciones
 							// The value must fit a short (-32768 to 32767) to match the SmallInt
 							// cod_empresa parameter. A five-digit value such as 40000 passes the
 							// length check but fails here.
-							short a=short.Parse(cod_emp);
+							short.Parse(cod_emp);
 						}
 						catch
 						{
@@ -270,7 +270,7 @@ namespace GestionRemuneraciones
 						{
 							// The value must fit a short for the SmallInt cod_comuna column. The
 							// same applies to the city code below.
-							short a=Int16.Parse(comuna);
+							Int16.Parse(comuna);
 						}
 						catch
 						{
@@ -282,7 +282,7 @@ namespace GestionRemuneraciones
 							throw new S_Excepcion("E","El código de la ciudad no debe tener más de 5 dígitos");
 						try
 						{
-							short a=Int16.Parse(cod_ciudad);
+							Int16.Parse(cod_ciudad);
 						}
 						catch
 						{
@@ -301,7 +301,7 @@ namespace GestionRemuneraciones
 						// one as NULL.
 						try
 						{
-							int a=int.Parse(unidad_territorial);
+							int.Parse(unidad_territorial);
 						}
 						catch
 						{

@@ -151,7 +151,6 @@ namespace GestionRemuneraciones
             int xLeftMargin = e.MarginBounds.Left;
             int yTopMargin = e.MarginBounds.Top;
             int xRightMargin = e.MarginBounds.Right - 5;
-            int yBottomMargin = e.MarginBounds.Bottom;
 
             //Dibujar recuadro del encabezado
             Rectangle rectEnc = new Rectangle(xLeftMargin, yTopMargin, (xRightMargin - xLeftMargin), ((int)(altoLetra*4) +5));
@@ -224,11 +223,6 @@ namespace GestionRemuneraciones
 
             //Recuadro del cuerpo
             Rectangle rectCuerpo = new Rectangle(xLeftMargin, yTopMargin, (xRightMargin - xLeftMargin), (int)altoLetra * 16);
-            // This value is a width, not a center, and quartRect derived from it is not used in
-            // the layout.
-            int centroRect = rectCuerpo.Right - rectCuerpo.Left;
-            int quartRect = centroRect / 4;
-
             // Columns are placed in absolute offsets from the left margin: label, amount, then a
             // divider at posC. Deductions start at posD and their amounts at posF, with a divider
             // at posJ. Changing one offset shifts every column to its right.
@@ -291,7 +285,7 @@ namespace GestionRemuneraciones
                 if (!this.cue_monto_sueldo_base.Equals("0")
                     && !this.cue_monto_sueldo_base.Equals(""))
                 {
-                    e.Graphics.DrawString("SUELDO BASE", this.printFont, Brushes.Black, (float)posX, PosicionY);
+                    e.Graphics.DrawString("SUELDO BASE", this.printFont, Brushes.Black, posX, PosicionY);
                     e.Graphics.DrawString("$ " + this.cue_monto_sueldo_base, this.printFont, Brushes.Black, posL, PosicionY);
                 }
                 // The pension and health lines and all totals are drawn even when their amounts
@@ -477,7 +471,6 @@ namespace GestionRemuneraciones
             int xLeftMargin = e.MarginBounds.Left;
             int yTopMargin = rectanguloCuerpo.Bottom + 20;
             int xRightMargin = e.MarginBounds.Right - 5;
-            int yBottomMargin = e.MarginBounds.Bottom;
 
             // The footer box holds three text lines. Notes and the card line are drawn below it,
             // outside any box.
@@ -493,8 +486,6 @@ namespace GestionRemuneraciones
             e.Graphics.DrawLine(Pens.Black, posC, rectPie.Top, posC, rectPie.Bottom);
 
             PosicionY = rectPie.Top;
-            // Despite its name, this font is underlined, not bold.
-            using Font fuenteNegrita = new Font(this.printFont.Name, this.printFont.Size, FontStyle.Underline);
             e.Graphics.DrawString("Certifico que he recibido de " + this.pie_empresa +
                 " la suma indicada a", this.printFont, Brushes.Black, xLeftMargin, PosicionY);
             PosicionY += altoLetra;

@@ -269,7 +269,7 @@ namespace GestionRemuneraciones
                         throw new S_Excepcion("E", "El código de lugar de trabajo debe tener hasta 6 dígitos");
                     try
                     {
-                        int num = int.Parse(codigo_lugar_trabajo);
+                        int.Parse(codigo_lugar_trabajo);
                     }
                     catch
                     {
@@ -287,7 +287,7 @@ namespace GestionRemuneraciones
                     // above 32767, so it is reported as not numeric.
                     try
                     {
-                        short num = short.Parse(desayuno);
+                        short.Parse(desayuno);
                     }
                     catch
                     {
@@ -302,7 +302,7 @@ namespace GestionRemuneraciones
                             throw new S_Excepcion("E", "El almuerzo no debe tener más de 5 dígitos");
                         try
                         {
-                            short num = short.Parse(almuerzo);
+                            short.Parse(almuerzo);
                         }
                         catch
                         {
@@ -317,7 +317,7 @@ namespace GestionRemuneraciones
                             throw new S_Excepcion("E", "La once no debe tener más de 5 dígitos");
                         try
                         {
-                            short num = short.Parse(once);
+                            short.Parse(once);
                         }
                         catch
                         {
@@ -332,7 +332,7 @@ namespace GestionRemuneraciones
                             throw new S_Excepcion("E", "La cena no debe tener más de 5 dígitos");
                         try
                         {
-                            short num = short.Parse(cena);
+                            short.Parse(cena);
                         }
                         catch
                         {
@@ -347,7 +347,7 @@ namespace GestionRemuneraciones
                             throw new S_Excepcion("E", "La colacion no debe tener más de 5 dígitos");
                         try
                         {
-                            short num = short.Parse(colacion);
+                            short.Parse(colacion);
                         }
                         catch
                         {
@@ -364,7 +364,7 @@ namespace GestionRemuneraciones
                         throw new S_Excepcion("E", "El estrato no debe tener más de 5 dígitos");
                     try
                     {
-                        short num = short.Parse(estrato);
+                        short.Parse(estrato);
                     }
                     catch
                     {

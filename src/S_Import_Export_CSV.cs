@@ -173,7 +173,6 @@ namespace GestionRemuneraciones
             Stream stream;
             StreamWriter salida;
 
-            int registros = ds.Tables[0].Rows.Count;
             int columnas = ds.Tables[0].Columns.Count;
             string linea = "";
             File.Delete(archivo);
@@ -182,7 +181,6 @@ namespace GestionRemuneraciones
             for (int columna = 0; columna < columnas; columna++)
                 linea = linea + ds.Tables[0].Columns[columna].ColumnName.ToUpper() + separador;
             salida.WriteLine(linea);
-            linea = "";
             salida.Close();
             try
             {
@@ -242,7 +240,7 @@ namespace GestionRemuneraciones
                 command.CommandText = consulta; // incrustamos la consulta en el command
                 SqlDataAdapter adapter = new SqlDataAdapter(); // a este adapter incrustaremos el command
                 adapter.SelectCommand = command;
-                adapter.Fill(ds, tabla.ToString()); // llenamos el dataset
+                adapter.Fill(ds, tabla); // llenamos el dataset
             }
             catch (SqlException eSql)
             {

@@ -91,7 +91,7 @@ namespace GestionRemuneraciones
             }
 
             // Thrown when no member matches, including for a null or empty description.
-            throw new KeyNotFoundException($"No se encuentra un ítem que contenga la descripción proporcionada ({typeof(T).ToString()})");
+            throw new KeyNotFoundException($"No se encuentra un ítem que contenga la descripción proporcionada ({typeof(T)})");
         }
     }
 }

@@ -79,7 +79,7 @@ namespace GestionRemuneraciones
                 
                               
             }
-            catch (Exception oException) {
+            catch (Exception) {
                 MessageBox.Show("Ocurró un error al respaldar la base de datos", "Error al respaldar", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 try
                 {
