@@ -9,12 +9,12 @@ namespace GestionRemuneraciones
     {
         internal DataTable GetAFP(string filtroValor, string columna, string filtroAdicional, string orderBy, bool vigente, bool primero200)
         {
-             string filtroAdic = string.Empty;
+             string columnaVigente = string.Empty;
 
             if (vigente)
-                filtroAdic = "Vigente";
+                columnaVigente = "Vigente";
 
-            return ConsultaBD.BuscarCualquierColumna(columna, filtroValor, filtroAdic,filtroAdicional, orderBy, "getAFP", "Código AFP", primero200,S_ConexionBD.getConexion());
+            return ConsultaBD.BuscarCualquierColumna(columna, filtroValor, columnaVigente,filtroAdicional, orderBy, "getAFP", "Código AFP", primero200,S_ConexionBD.getConexion());
 
        }
 

@@ -13,7 +13,7 @@ namespace GestionRemuneraciones
     {
         public bool EliminarRaciones()
         {
-            bool ex = false;
+            bool exito = false;
             SqlConnection cn = null;
             try
             {
@@ -28,7 +28,7 @@ namespace GestionRemuneraciones
                 cn.Open();
                 orden = new SqlCommand("delete from raciones", cn);
                 orden.ExecuteNonQuery();
-                ex = true;
+                exito = true;
             }
             catch (System.Exception e)
             {
@@ -42,7 +42,7 @@ namespace GestionRemuneraciones
                 if (cn != null) cn.Close();
             }
             // Returns true only if both deletes ran without throwing.
-            return ex;
+            return exito;
         }        
     }
 }

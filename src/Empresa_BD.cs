@@ -27,7 +27,7 @@ namespace GestionRemuneraciones
             string giro, string telefono1, string telefono2, string fax, string casilla, string cod_actividad, byte[] logo
             , string gratificacion_garantizada)
         {
-            bool ex = true;
+            bool exito = true;
             SqlConnection cn = null;
             // An empty activity code becomes the marker "null", later sent as DBNull. A caller
             // passing the literal text "null" also ends up with a NULL column.
@@ -69,7 +69,7 @@ namespace GestionRemuneraciones
                 // rather than relying on inferred varbinary sizing.
                 if (condicion_logo.Equals("@Logo")) orden.Parameters.Add(new SqlParameter("@Logo", SqlDbType.Image)).Value = logo;
                 orden.ExecuteNonQuery();
-                ex = true;
+                exito = true;
 
             }
             catch (SqlException se)
@@ -80,18 +80,18 @@ namespace GestionRemuneraciones
                     MessageBox.Show("El código ya existe, ingrese uno distino", "Código Existente", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 else
                     MessageBox.Show("Error al insertar los datos\n" + se.Message+"\n"+se.LineNumber,"Error con la BD", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                ex = false;
+                exito = false;
             }
             catch (System.Exception e)
             {
                 MessageBox.Show(e.Message, "Ocurrió un error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                ex = false;
+                exito = false;
             }
             finally
             {
                 if (cn != null) cn.Close();
             }
-            return ex;
+            return exito;
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace GestionRemuneraciones
             string giro, string telefono1, string telefono2, string fax, string casilla, string cod_actividad, byte[] logo
             , string gratificacion_garantizada)
         {
-            bool ex = true;
+            bool exito = true;
             SqlConnection cn = null;
             if (cod_actividad.Equals("")) cod_actividad = "null";
             try
@@ -139,7 +139,7 @@ namespace GestionRemuneraciones
                 orden.Parameters.AddWithValue("@gratificacion_garantizada", gratificacion_garantizada);
                 if (condicion_logo.Equals("@Logo")) orden.Parameters.Add(new SqlParameter("@Logo", SqlDbType.Image)).Value = logo;
                 orden.ExecuteNonQuery();
-                ex = true;
+                exito = true;
 
             }
             catch (SqlException se)
@@ -147,18 +147,18 @@ namespace GestionRemuneraciones
                 // Every SQL error, including a key conflict, gets the same message with its error
                 // number in the title.
                 MessageBox.Show("Error al modificar los datos\n" + se.Message, "Error de BD,Numero:" + se.Number.ToString(), MessageBoxButtons.OK, MessageBoxIcon.Error);
-                ex = false;
+                exito = false;
             }
             catch (System.Exception e)
             {
                 MessageBox.Show(e.Message, "Ocurrió un error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                ex = false;
+                exito = false;
             }
             finally
             {
                 if (cn != null) cn.Close();
             }
-            return ex;
+            return exito;
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace GestionRemuneraciones
         /// </summary>
         public bool EliminarDatos(string cod_empresa)
         {
-            bool ex = true;
+            bool exito = true;
             SqlConnection cn = null;
             try
             {
@@ -175,7 +175,7 @@ namespace GestionRemuneraciones
                 SqlCommand orden = new SqlCommand("delete from empresa where cod_empresa=@cod_empresa;", cn);
                 orden.Parameters.AddWithValue("@cod_empresa", cod_empresa);
                 orden.ExecuteNonQuery();
-                ex = true;
+                exito = true;
             }
             catch (SqlException e)
             {
@@ -186,18 +186,18 @@ namespace GestionRemuneraciones
                        MessageBoxButtons.OK, MessageBoxIcon.Error);
                 else
                     MessageBox.Show("Error al borrar los datos\n" + e.Message, "Error con la BD,Numero:" + e.Number.ToString(), MessageBoxButtons.OK, MessageBoxIcon.Error);
-                ex = false;
+                exito = false;
             }
             catch (System.Exception e)
             {
                 MessageBox.Show(e.Message, "Ocurrió un error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                ex = false;
+                exito = false;
             }
             finally
             {
                 if (cn != null) cn.Close();
             }
-            return ex;
+            return exito;
         }
 
         /// <summary>

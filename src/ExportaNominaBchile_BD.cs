@@ -24,14 +24,12 @@ namespace GestionRemuneraciones
                 command.Parameters.AddWithValue("@empresa", empresa ?? "");
                 DataTable tabla = new DataTable("empresa");
                 new SqlDataAdapter(command).Fill(tabla);
-                int numero_campos_registros;
-                int numero_registros = tabla.Columns.Count;
+                int numero_campos = tabla.Columns.Count;
                 foreach (DataRow fila in tabla.Rows)
                 {
-                    numero_campos_registros = 0;
-                    for (; numero_campos_registros < numero_registros; numero_campos_registros++)
+                    for (int campo = 0; campo < numero_campos; campo++)
                     {
-                        linea += fila[numero_campos_registros].ToString();
+                        linea += fila[campo].ToString();
                     }
                     linea += Environment.NewLine;
                 }//foreach que recorre los registros
@@ -55,14 +53,12 @@ namespace GestionRemuneraciones
                     new S_Import_Export_CSV().ExportarCSV(consulta, "empresa,person,comuna,ciudad,liquidacion,lugar_trabajo", ";", "\"", S_ConexionBD.getConexion());
                 else
                 {
-                    int numero_campos_registros;
-                    int numero_registros = tabla.Columns.Count;
+                    int numero_campos = tabla.Columns.Count;
                     foreach (DataRow fila in tabla.Rows)
                     {
-                        numero_campos_registros = 0;
-                        for (; numero_campos_registros < numero_registros; numero_campos_registros++)
+                        for (int campo = 0; campo < numero_campos; campo++)
                         {
-                            linea += fila[numero_campos_registros].ToString();
+                            linea += fila[campo].ToString();
                         }
                         todas_las_lineas = todas_las_lineas + linea + Environment.NewLine;
                         linea = "";

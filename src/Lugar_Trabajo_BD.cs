@@ -37,21 +37,21 @@ namespace GestionRemuneraciones
            {                             
               conexion=S_ConexionBD.getConexion();
               conexion.Open();
-              SqlCommand MyCommand2 = new SqlCommand("insert into lugar_trabajo(codigo_lugar_trabajo,descripcion,direccion,cod_comuna,cod_ciudad,escuela,unidad_territorial,dependencia,sector,acceso,codigo_rbd,dv_rbd,nivel_educacion) values(@codigo,@descripcion,@direccion,@cod_comuna,@cod_ciudad,@escuela,@ut,@dependencia,@sector,@acceso,@cod_rbd,@dv_rbd,@nivel_educ)", conexion);
-              MyCommand2.Parameters.AddWithValue("@codigo",codigo);
-              MyCommand2.Parameters.AddWithValue("@descripcion",descripcion.ToUpper());
-              MyCommand2.Parameters.AddWithValue("@direccion",direccion.ToUpper());
-              MyCommand2.Parameters.AddWithValue("@cod_comuna",cod_comuna);
-              MyCommand2.Parameters.AddWithValue("@cod_ciudad",cod_ciudad);
-              MyCommand2.Parameters.AddWithValue("@escuela",escuela);
-              MyCommand2.Parameters.AddWithValue("@ut",ValorONulo(ut));
-              MyCommand2.Parameters.AddWithValue("@dependencia",ValorONulo(dependencia));
-              MyCommand2.Parameters.AddWithValue("@sector",ValorONulo(sector));
-              MyCommand2.Parameters.AddWithValue("@acceso",ValorONulo(acceso));
-              MyCommand2.Parameters.AddWithValue("@cod_rbd",cod_rbd);
-              MyCommand2.Parameters.AddWithValue("@dv_rbd",ValorONulo(dv_rbd));
-              MyCommand2.Parameters.AddWithValue("@nivel_educ",ValorONulo(nivel_educ));
-              MyCommand2.ExecuteNonQuery();
+              SqlCommand comando = new SqlCommand("insert into lugar_trabajo(codigo_lugar_trabajo,descripcion,direccion,cod_comuna,cod_ciudad,escuela,unidad_territorial,dependencia,sector,acceso,codigo_rbd,dv_rbd,nivel_educacion) values(@codigo,@descripcion,@direccion,@cod_comuna,@cod_ciudad,@escuela,@ut,@dependencia,@sector,@acceso,@cod_rbd,@dv_rbd,@nivel_educ)", conexion);
+              comando.Parameters.AddWithValue("@codigo",codigo);
+              comando.Parameters.AddWithValue("@descripcion",descripcion.ToUpper());
+              comando.Parameters.AddWithValue("@direccion",direccion.ToUpper());
+              comando.Parameters.AddWithValue("@cod_comuna",cod_comuna);
+              comando.Parameters.AddWithValue("@cod_ciudad",cod_ciudad);
+              comando.Parameters.AddWithValue("@escuela",escuela);
+              comando.Parameters.AddWithValue("@ut",ValorONulo(ut));
+              comando.Parameters.AddWithValue("@dependencia",ValorONulo(dependencia));
+              comando.Parameters.AddWithValue("@sector",ValorONulo(sector));
+              comando.Parameters.AddWithValue("@acceso",ValorONulo(acceso));
+              comando.Parameters.AddWithValue("@cod_rbd",cod_rbd);
+              comando.Parameters.AddWithValue("@dv_rbd",ValorONulo(dv_rbd));
+              comando.Parameters.AddWithValue("@nivel_educ",ValorONulo(nivel_educ));
+              comando.ExecuteNonQuery();
               paso=true;
         }
         catch (SqlException SQLexcepcion)
@@ -88,21 +88,21 @@ namespace GestionRemuneraciones
            {
               conexion=S_ConexionBD.getConexion();
               conexion.Open();
-              SqlCommand MyCommand2 = new SqlCommand("update lugar_trabajo set descripcion=@descripcion, direccion=@direccion, cod_comuna=@cod_comuna, cod_ciudad=@cod_ciudad, escuela=@escuela, unidad_territorial=@ut, dependencia=@dependencia, sector=@sector, acceso=@acceso, codigo_rbd=@cod_rbd,dv_rbd=@dv_rbd, nivel_educacion=@nivel_educ where codigo_lugar_trabajo=@codigo;", conexion);
-              MyCommand2.Parameters.AddWithValue("@codigo",codigo);
-              MyCommand2.Parameters.AddWithValue("@descripcion",descripcion.ToUpper());
-              MyCommand2.Parameters.AddWithValue("@direccion",direccion.ToUpper());
-              MyCommand2.Parameters.AddWithValue("@cod_comuna",cod_comuna);
-              MyCommand2.Parameters.AddWithValue("@cod_ciudad",cod_ciudad);
-              MyCommand2.Parameters.AddWithValue("@escuela",escuela);
-              MyCommand2.Parameters.AddWithValue("@ut",ValorONulo(ut));
-              MyCommand2.Parameters.AddWithValue("@dependencia",ValorONulo(dependencia));
-              MyCommand2.Parameters.AddWithValue("@sector",ValorONulo(sector));
-              MyCommand2.Parameters.AddWithValue("@acceso",ValorONulo(acceso));
-              MyCommand2.Parameters.AddWithValue("@cod_rbd",cod_rbd);
-              MyCommand2.Parameters.AddWithValue("@dv_rbd",ValorONulo(dv_rbd));
-              MyCommand2.Parameters.AddWithValue("@nivel_educ",ValorONulo(nivel_educ));
-              MyCommand2.ExecuteNonQuery();
+              SqlCommand comando = new SqlCommand("update lugar_trabajo set descripcion=@descripcion, direccion=@direccion, cod_comuna=@cod_comuna, cod_ciudad=@cod_ciudad, escuela=@escuela, unidad_territorial=@ut, dependencia=@dependencia, sector=@sector, acceso=@acceso, codigo_rbd=@cod_rbd,dv_rbd=@dv_rbd, nivel_educacion=@nivel_educ where codigo_lugar_trabajo=@codigo;", conexion);
+              comando.Parameters.AddWithValue("@codigo",codigo);
+              comando.Parameters.AddWithValue("@descripcion",descripcion.ToUpper());
+              comando.Parameters.AddWithValue("@direccion",direccion.ToUpper());
+              comando.Parameters.AddWithValue("@cod_comuna",cod_comuna);
+              comando.Parameters.AddWithValue("@cod_ciudad",cod_ciudad);
+              comando.Parameters.AddWithValue("@escuela",escuela);
+              comando.Parameters.AddWithValue("@ut",ValorONulo(ut));
+              comando.Parameters.AddWithValue("@dependencia",ValorONulo(dependencia));
+              comando.Parameters.AddWithValue("@sector",ValorONulo(sector));
+              comando.Parameters.AddWithValue("@acceso",ValorONulo(acceso));
+              comando.Parameters.AddWithValue("@cod_rbd",cod_rbd);
+              comando.Parameters.AddWithValue("@dv_rbd",ValorONulo(dv_rbd));
+              comando.Parameters.AddWithValue("@nivel_educ",ValorONulo(nivel_educ));
+              comando.ExecuteNonQuery();
               paso=true;
         }
         catch (SqlException SQLexcepcion)
@@ -335,9 +335,9 @@ namespace GestionRemuneraciones
 				conexion=S_ConexionBD.getConexion();/*Lugar de trabajo*/
 				// The columns are selected in the same order as the imported table, row[0] to
 				// row[13], so both tables hold the same fields in the same places.
-				SqlDataAdapter myComando1 = new SqlDataAdapter("select codigo_lugar_trabajo, cod_empresa, descripcion, direccion, cod_comuna, cod_ciudad, dv_rbd, Escuela, unidad_territorial, dependencia, sector, acceso, codigo_rbd, nivel_educacion  from lugar_trabajo", conexion);
-				DataTable TempTable1 = new DataTable();
-				myComando1.Fill(TempTable1);
+				SqlDataAdapter da = new SqlDataAdapter("select codigo_lugar_trabajo, cod_empresa, descripcion, direccion, cod_comuna, cod_ciudad, dv_rbd, Escuela, unidad_territorial, dependencia, sector, acceso, codigo_rbd, nivel_educacion  from lugar_trabajo", conexion);
+				DataTable dt_bd = new DataTable();
+				da.Fill(dt_bd);
 				foreach (DataRow row in dt.Rows)
 				{
 					// SetModified and SetAdded only work on a row whose state is Unchanged, so
@@ -345,12 +345,12 @@ namespace GestionRemuneraciones
 					// it in.
 					if(!(row.RowState==DataRowState.Unchanged))
 						row.AcceptChanges();
-					for(int i=0;i<TempTable1.Rows.Count;i++)
+					for(int i=0;i<dt_bd.Rows.Count;i++)
 					{
 						// Codes are compared as upper-cased strings against the rows already in
 						// the table. The RowState test stops the search once the row has been
 						// marked Modified, and a match is followed by a break.
-						if(TempTable1.Rows[i][0].ToString().ToUpper().Equals(row[0].ToString().ToUpper())  && row.RowState==DataRowState.Unchanged)
+						if(dt_bd.Rows[i][0].ToString().ToUpper().Equals(row[0].ToString().ToUpper())  && row.RowState==DataRowState.Unchanged)
 						{
 							row.SetModified();
 							break;
@@ -361,47 +361,47 @@ namespace GestionRemuneraciones
 						row.SetAdded();
 					// ImportRow copies the row together with its RowState, and that state is what
 					// decides whether the adapter runs the UPDATE or the INSERT below.
-					TempTable1.ImportRow(row);
+					dt_bd.ImportRow(row);
 				}
 				/*Lugar de trabajo*/
 				/*Lugar de trabajo*/
-				myComando1.UpdateCommand= new SqlCommand("update lugar_trabajo set cod_empresa=@cod_empresa, descripcion=@descripcion, direccion=@direccion, cod_comuna=@cod_comuna, cod_ciudad=@cod_ciudad, dv_rbd=@dv_rbd, Escuela=@escuela, unidad_territorial=@unidad_territorial, dependencia=@dependencia, sector=@sector, acceso=@acceso, codigo_rbd=@codigo_rbd, nivel_educacion=@nivel_educacion where codigo_lugar_trabajo=@codigo_lugar_trabajo ", conexion);
+				da.UpdateCommand= new SqlCommand("update lugar_trabajo set cod_empresa=@cod_empresa, descripcion=@descripcion, direccion=@direccion, cod_comuna=@cod_comuna, cod_ciudad=@cod_ciudad, dv_rbd=@dv_rbd, Escuela=@escuela, unidad_territorial=@unidad_territorial, dependencia=@dependencia, sector=@sector, acceso=@acceso, codigo_rbd=@codigo_rbd, nivel_educacion=@nivel_educacion where codigo_lugar_trabajo=@codigo_lugar_trabajo ", conexion);
 				// Each parameter is bound to a source column by name. The adapter fills it from
 				// the current value of each row, so the types and sizes here match the limits
 				// checked in verificarImportacion.
-				myComando1.UpdateCommand.Parameters.Add("@codigo_lugar_trabajo",SqlDbType.Int,6,"codigo_lugar_trabajo");
-				myComando1.UpdateCommand.Parameters.Add("@cod_empresa",SqlDbType.SmallInt,5,"cod_empresa");
-				myComando1.UpdateCommand.Parameters.Add("@descripcion",SqlDbType.VarChar,50,"descripcion");
-				myComando1.UpdateCommand.Parameters.Add("@direccion",SqlDbType.VarChar,50,"direccion");
-				myComando1.UpdateCommand.Parameters.Add("@cod_comuna",SqlDbType.SmallInt,5,"cod_comuna");
-				myComando1.UpdateCommand.Parameters.Add("@cod_ciudad",SqlDbType.SmallInt,5,"cod_ciudad");
-				myComando1.UpdateCommand.Parameters.Add("@dv_rbd",SqlDbType.VarChar,1,"dv_rbd");
-				myComando1.UpdateCommand.Parameters.Add("@escuela",SqlDbType.VarChar,1,"Escuela");
-				myComando1.UpdateCommand.Parameters.Add("@unidad_territorial",SqlDbType.Int,5,"unidad_territorial");
-				myComando1.UpdateCommand.Parameters.Add("@dependencia",SqlDbType.VarChar,25,"dependencia");
-				myComando1.UpdateCommand.Parameters.Add("@sector",SqlDbType.VarChar,20,"sector");
-				myComando1.UpdateCommand.Parameters.Add("@acceso",SqlDbType.VarChar,10,"acceso");
-				myComando1.UpdateCommand.Parameters.Add("@codigo_rbd",SqlDbType.VarChar,15,"codigo_rbd");
-				myComando1.UpdateCommand.Parameters.Add("@nivel_educacion",SqlDbType.VarChar,35,"nivel_educacion");
-				myComando1.InsertCommand= new SqlCommand("insert into lugar_trabajo (codigo_lugar_trabajo, cod_empresa, descripcion, direccion, cod_comuna, cod_ciudad, dv_rbd, Escuela, unidad_territorial, dependencia, sector, acceso, codigo_rbd, nivel_educacion)  values (@codigo_lugar_trabajo, @cod_empresa, @descripcion, @direccion, @cod_comuna, @cod_ciudad, @dv_rbd, @Escuela, @unidad_territorial, @dependencia, @sector, @acceso, @codigo_rbd, @nivel_educacion)", conexion);
-				myComando1.InsertCommand.Parameters.Add("@codigo_lugar_trabajo",SqlDbType.Int,6,"codigo_lugar_trabajo");
-				myComando1.InsertCommand.Parameters.Add("@cod_empresa",SqlDbType.SmallInt,5,"cod_empresa");
-				myComando1.InsertCommand.Parameters.Add("@descripcion",SqlDbType.VarChar,50,"descripcion");
-				myComando1.InsertCommand.Parameters.Add("@direccion",SqlDbType.VarChar,50,"direccion");
-				myComando1.InsertCommand.Parameters.Add("@cod_comuna",SqlDbType.SmallInt,5,"cod_comuna");
-				myComando1.InsertCommand.Parameters.Add("@cod_ciudad",SqlDbType.SmallInt,5,"cod_ciudad");
-				myComando1.InsertCommand.Parameters.Add("@dv_rbd",SqlDbType.VarChar,1,"dv_rbd");
-				myComando1.InsertCommand.Parameters.Add("@escuela",SqlDbType.VarChar,1,"Escuela");
-				myComando1.InsertCommand.Parameters.Add("@unidad_territorial",SqlDbType.Int,5,"unidad_territorial");
-				myComando1.InsertCommand.Parameters.Add("@dependencia",SqlDbType.VarChar,25,"dependencia");
-				myComando1.InsertCommand.Parameters.Add("@sector",SqlDbType.VarChar,20,"sector");
-				myComando1.InsertCommand.Parameters.Add("@acceso",SqlDbType.VarChar,10,"acceso");
-				myComando1.InsertCommand.Parameters.Add("@codigo_rbd",SqlDbType.VarChar,15,"codigo_rbd");
-				myComando1.InsertCommand.Parameters.Add("@nivel_educacion",SqlDbType.VarChar,35,"nivel_educacion");
+				da.UpdateCommand.Parameters.Add("@codigo_lugar_trabajo",SqlDbType.Int,6,"codigo_lugar_trabajo");
+				da.UpdateCommand.Parameters.Add("@cod_empresa",SqlDbType.SmallInt,5,"cod_empresa");
+				da.UpdateCommand.Parameters.Add("@descripcion",SqlDbType.VarChar,50,"descripcion");
+				da.UpdateCommand.Parameters.Add("@direccion",SqlDbType.VarChar,50,"direccion");
+				da.UpdateCommand.Parameters.Add("@cod_comuna",SqlDbType.SmallInt,5,"cod_comuna");
+				da.UpdateCommand.Parameters.Add("@cod_ciudad",SqlDbType.SmallInt,5,"cod_ciudad");
+				da.UpdateCommand.Parameters.Add("@dv_rbd",SqlDbType.VarChar,1,"dv_rbd");
+				da.UpdateCommand.Parameters.Add("@escuela",SqlDbType.VarChar,1,"Escuela");
+				da.UpdateCommand.Parameters.Add("@unidad_territorial",SqlDbType.Int,5,"unidad_territorial");
+				da.UpdateCommand.Parameters.Add("@dependencia",SqlDbType.VarChar,25,"dependencia");
+				da.UpdateCommand.Parameters.Add("@sector",SqlDbType.VarChar,20,"sector");
+				da.UpdateCommand.Parameters.Add("@acceso",SqlDbType.VarChar,10,"acceso");
+				da.UpdateCommand.Parameters.Add("@codigo_rbd",SqlDbType.VarChar,15,"codigo_rbd");
+				da.UpdateCommand.Parameters.Add("@nivel_educacion",SqlDbType.VarChar,35,"nivel_educacion");
+				da.InsertCommand= new SqlCommand("insert into lugar_trabajo (codigo_lugar_trabajo, cod_empresa, descripcion, direccion, cod_comuna, cod_ciudad, dv_rbd, Escuela, unidad_territorial, dependencia, sector, acceso, codigo_rbd, nivel_educacion)  values (@codigo_lugar_trabajo, @cod_empresa, @descripcion, @direccion, @cod_comuna, @cod_ciudad, @dv_rbd, @Escuela, @unidad_territorial, @dependencia, @sector, @acceso, @codigo_rbd, @nivel_educacion)", conexion);
+				da.InsertCommand.Parameters.Add("@codigo_lugar_trabajo",SqlDbType.Int,6,"codigo_lugar_trabajo");
+				da.InsertCommand.Parameters.Add("@cod_empresa",SqlDbType.SmallInt,5,"cod_empresa");
+				da.InsertCommand.Parameters.Add("@descripcion",SqlDbType.VarChar,50,"descripcion");
+				da.InsertCommand.Parameters.Add("@direccion",SqlDbType.VarChar,50,"direccion");
+				da.InsertCommand.Parameters.Add("@cod_comuna",SqlDbType.SmallInt,5,"cod_comuna");
+				da.InsertCommand.Parameters.Add("@cod_ciudad",SqlDbType.SmallInt,5,"cod_ciudad");
+				da.InsertCommand.Parameters.Add("@dv_rbd",SqlDbType.VarChar,1,"dv_rbd");
+				da.InsertCommand.Parameters.Add("@escuela",SqlDbType.VarChar,1,"Escuela");
+				da.InsertCommand.Parameters.Add("@unidad_territorial",SqlDbType.Int,5,"unidad_territorial");
+				da.InsertCommand.Parameters.Add("@dependencia",SqlDbType.VarChar,25,"dependencia");
+				da.InsertCommand.Parameters.Add("@sector",SqlDbType.VarChar,20,"sector");
+				da.InsertCommand.Parameters.Add("@acceso",SqlDbType.VarChar,10,"acceso");
+				da.InsertCommand.Parameters.Add("@codigo_rbd",SqlDbType.VarChar,15,"codigo_rbd");
+				da.InsertCommand.Parameters.Add("@nivel_educacion",SqlDbType.VarChar,35,"nivel_educacion");
 				// Modified rows are sent before added ones, each through its own Select, so
 				// updates to existing codes reach the table before the new codes are inserted.
-				myComando1.Update(TempTable1.Select(null,null,DataViewRowState.ModifiedCurrent));
-				myComando1.Update(TempTable1.Select(null,null,DataViewRowState.Added));
+				da.Update(dt_bd.Select(null,null,DataViewRowState.ModifiedCurrent));
+				da.Update(dt_bd.Select(null,null,DataViewRowState.Added));
 				/*Lugar de trabajo*/
 			}
 			catch(DBConcurrencyException )

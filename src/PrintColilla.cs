@@ -37,9 +37,9 @@ namespace GestionRemuneraciones
         int contador, cantidad_registros, nro_hoja;
         string[,] datos_cuerpo;
 
-        ColillaSueldo obj;
+        ColillaSueldo colillaSueldo;
         
-        public PrintColilla(ColillaSueldo obj)
+        public PrintColilla(ColillaSueldo colillaSueldo)
         {
             pgSettings.PaperSize = tamanoPapel;
             pgSettings.Margins.Top = 40;
@@ -51,7 +51,7 @@ namespace GestionRemuneraciones
             // Every vertical step uses the height of the 10-point font, even where smaller fonts
             // are drawn.
             altoLetra = printFont.GetHeight();
-            this.obj = obj;
+            this.colillaSueldo = colillaSueldo;
         }
 
         private void printDoc_BeginPrint(object sender, EventArgs e)
@@ -116,7 +116,7 @@ namespace GestionRemuneraciones
 
         /// <summary>
         /// Same as Click_en_imprimir, except that the document is shown in a non-modal preview
-        /// owned by obj. Exceptions from the preview are not caught here.
+        /// owned by colillaSueldo. Exceptions from the preview are not caught here.
         /// </summary>
         public void Click_en_vista_peeliminar(object sender, EventArgs e,
             string enc_empresa, string enc_rut_empresa, string enc_mes, string enc_anio,
@@ -143,7 +143,7 @@ namespace GestionRemuneraciones
             print_preview.ClientSize = new Size(800, 600);
             // Show returns at once, so the fields set above must not change while the preview is
             // still rendering.
-            print_preview.Show(this.obj);
+            print_preview.Show(this.colillaSueldo);
         }
 
         public Rectangle printEncabezado(object sender, PrintPageEventArgs e)
@@ -182,7 +182,7 @@ namespace GestionRemuneraciones
                 fuenteNegrita, Brushes.Black, centroPag - colilla.Length * altoLetra * 0.27f, PosicionY);
             PosicionY += altoLetra;
 
-            string vendedor=null, vencimiento=null;
+            string supervisor=null, vencimiento=null;
 
             // Columns 34 and 35 are read in this block, so every row needs at least 36 columns, or
             // the header keeps stale values. A null cell is read as "".
@@ -191,7 +191,7 @@ namespace GestionRemuneraciones
                 this.enc_codigo_empleado = this.datos_cuerpo[this.contador, 0] ?? "";
                 this.enc_nombre_empleado = this.datos_cuerpo[this.contador, 1] ?? "";
                 this.enc_rut_empleado = this.datos_cuerpo[this.contador, 2] ?? "";
-                vendedor = this.datos_cuerpo[this.contador, 34] ?? "";
+                supervisor = this.datos_cuerpo[this.contador, 34] ?? "";
                 vencimiento = this.datos_cuerpo[this.contador, 35] ?? "";
             }
             catch
@@ -204,7 +204,7 @@ namespace GestionRemuneraciones
             PosicionY += altoLetra;
 
             Rectangle rectVenc = new Rectangle(xLeftMargin, (int)(PosicionY+2) , (xRightMargin - xLeftMargin), (int)altoLetra);
-            e.Graphics.DrawString("Supervisor: " + vendedor, 
+            e.Graphics.DrawString("Supervisor: " + supervisor, 
                 fuenteMuyChica, Brushes.Black, rectVenc, format_izq);
             e.Graphics.DrawString(vencimiento, 
                  printFont, Brushes.Black, rectVenc, format_der);

@@ -24,8 +24,8 @@ namespace GestionRemuneraciones
 
         private void linkLabel_obtenerPlantilla_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            S_Import_Export_CSV a = new S_Import_Export_CSV();
-            a.ExportarPlantilla(contexto, ";", "\"",S_ConexionBD.getConexion());
+            S_Import_Export_CSV csv = new S_Import_Export_CSV();
+            csv.ExportarPlantilla(contexto, ";", "\"",S_ConexionBD.getConexion());
             GC.Collect();
         }
 

@@ -37,10 +37,10 @@ namespace GestionRemuneraciones
                     int numbercolums = 0;
                     foreach (string l in csvData)
                     {
-                        string[] rows = l.Split(new string[] { separator }, System.StringSplitOptions.None);
-                        if (rows.Length > numbercolums)
-                            numbercolums = rows.Length;
-                        csvLines.Add(rows);
+                        string[] cells = l.Split(new string[] { separator }, System.StringSplitOptions.None);
+                        if (cells.Length > numbercolums)
+                            numbercolums = cells.Length;
+                        csvLines.Add(cells);
                     }
 
                     // Creamos un DataTable donde la primera fila contiene los nombres de las tablas
@@ -57,9 +57,9 @@ namespace GestionRemuneraciones
                         }
                         dt.Columns.Add(column);
                     }
-                    foreach (string[] cell in csvLines)
+                    foreach (string[] row in csvLines)
                     {
-                        dt.Rows.Add(cell);
+                        dt.Rows.Add(row);
                     }
                     dt.Rows.RemoveAt(0);
                     dt.AcceptChanges();

@@ -14,7 +14,7 @@ namespace GestionRemuneraciones
         /// </summary>
         public bool InsertarDatos(string cod_empleado, string inicio, string termino, string dias, string periodo)
         {
-            bool flag = false;
+            bool ejecutado = false;
             try
             {
                 using (SqlConnection sqlConnection = S_ConexionBD.getConexion())
@@ -29,7 +29,7 @@ namespace GestionRemuneraciones
                     sqlCommand.Parameters.AddWithValue("@periodo", (object)periodo ?? DBNull.Value);
                     sqlCommand.ExecuteNonQuery();
                     sqlConnection.Close();
-                    flag = true;
+                    ejecutado = true;
                 }
             }
             catch (SqlException ex)
@@ -40,14 +40,14 @@ namespace GestionRemuneraciones
                     MessageBox.Show("El código ya existe, ingrese uno distinto", "Código Existente", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 else
                     MessageBox.Show("Error al insertar los datos\n" + ex.Message, "Error con la BD,Número:" + ex.Number.ToString(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                flag = false;
+                ejecutado = false;
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "Ocurrió un error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                flag = false;
+                ejecutado = false;
             }
-            return flag;
+            return ejecutado;
         }
         /// <summary>
         /// Deletes only rows matching all five values exactly; a null argument becomes DBNull, and
@@ -55,7 +55,7 @@ namespace GestionRemuneraciones
         /// </summary>
         public bool EliminarDatos(string cod_empleado, string inicio, string termino, string dias, string periodo)
         {
-            bool flag = false;
+            bool ejecutado = false;
             try
             {
                 using (SqlConnection sqlConnection = S_ConexionBD.getConexion())
@@ -73,7 +73,7 @@ namespace GestionRemuneraciones
                     // matched.
                     sqlCommand.ExecuteNonQuery();
                     sqlConnection.Close();
-                    flag = true;
+                    ejecutado = true;
                 }
             }
             catch (SqlException ex)
@@ -81,14 +81,14 @@ namespace GestionRemuneraciones
                 // Every failure is shown to the user and reported as false; no exception reaches
                 // the caller.
                 MessageBox.Show("Error al borrar los datos\n" + ex.Message, "Error con la BD,Número:" + ex.Number.ToString(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                flag = false;
+                ejecutado = false;
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "Ocurrió un error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                flag = false;
+                ejecutado = false;
             }
-            return flag;
+            return ejecutado;
         }
     }
 }

@@ -30,7 +30,7 @@ namespace GestionRemuneraciones
             Boolean realizado=false;
 
             SqlConnection conexion = null;
-            String ruta = "";
+            String consulta = "";
             try
             {
                 conexion = Util.S_ConexionBD.getConexion();
@@ -40,7 +40,7 @@ namespace GestionRemuneraciones
                  // checksums, looks up the newest backup set position in msdb, verifies that set
                  // and then returns to multi user. NOINIT appends to an existing file, which is
                  // why the position is needed.
-                 ruta = " ALTER DATABASE " + Identificador(base_datos) + " SET SINGLE_USER with ROLLBACK IMMEDIATE "+
+                 consulta = " ALTER DATABASE " + Identificador(base_datos) + " SET SINGLE_USER with ROLLBACK IMMEDIATE "+
                     " BACKUP DATABASE " + Identificador(base_datos) + " "+
 		            " TO  DISK = N'"+Literal(destino)+"' WITH NOFORMAT, NOINIT,  NAME = N'"+Literal(base_datos)+"', "+
                     " SKIP, NOREWIND, NOUNLOAD,  STATS = 10, CHECKSUM " +
@@ -48,7 +48,7 @@ namespace GestionRemuneraciones
                     " RESTORE VERIFYONLY FROM  DISK = N'"+Literal(destino)+"' WITH  FILE = @backupSetId,  NOUNLOAD,  NOREWIND "+
                     " ALTER DATABASE " + Identificador(base_datos) +" SET MULTI_USER with ROLLBACK IMMEDIATE";
 
-                SqlCommand comando = new SqlCommand(ruta,conexion);
+                SqlCommand comando = new SqlCommand(consulta,conexion);
                 comando.ExecuteNonQuery();
 
                 realizado = true;  
@@ -111,13 +111,13 @@ namespace GestionRemuneraciones
             
             // The batch switches to master first, because a database cannot be restored while this
             // connection is using it.
-            String  ruta = "Use Master;";
-            ruta += "ALTER DATABASE " + Identificador(base_datos) + " SET SINGLE_USER with ROLLBACK IMMEDIATE;";
+            String  consulta = "Use Master;";
+            consulta += "ALTER DATABASE " + Identificador(base_datos) + " SET SINGLE_USER with ROLLBACK IMMEDIATE;";
             // REPLACE overwrites the existing database, and FILE is the newest backup set that msdb
             // knows in this file, because each backup is appended to it.
-            ruta += "declare @backupSetId as int select @backupSetId = isnull(max(s.position), 1) from msdb..backupset s, msdb..backupmediafamily f where s.media_set_id = f.media_set_id and f.physical_device_name = N'" + Literal(origen) + "';";
-            ruta += "RESTORE DATABASE " + Identificador(base_datos) + " FROM  DISK = N'" + Literal(origen) + "' WITH  FILE = @backupSetId,  NOUNLOAD,  REPLACE,  STATS = 10;";
-            ruta += "ALTER DATABASE " + Identificador(base_datos) + " SET MULTI_USER with ROLLBACK IMMEDIATE";
+            consulta += "declare @backupSetId as int select @backupSetId = isnull(max(s.position), 1) from msdb..backupset s, msdb..backupmediafamily f where s.media_set_id = f.media_set_id and f.physical_device_name = N'" + Literal(origen) + "';";
+            consulta += "RESTORE DATABASE " + Identificador(base_datos) + " FROM  DISK = N'" + Literal(origen) + "' WITH  FILE = @backupSetId,  NOUNLOAD,  REPLACE,  STATS = 10;";
+            consulta += "ALTER DATABASE " + Identificador(base_datos) + " SET MULTI_USER with ROLLBACK IMMEDIATE";
 
 
 
@@ -127,7 +127,7 @@ namespace GestionRemuneraciones
                 conexion = Util.S_ConexionBD.getConexion();
                 conexion.Open();
 
-                SqlCommand comando = new SqlCommand(ruta, conexion);
+                SqlCommand comando = new SqlCommand(consulta, conexion);
                 comando.ExecuteNonQuery();
 
                 realizado = true;
