@@ -23,13 +23,13 @@ namespace GestionRemuneraciones
                 tasa=tasa.Replace(",", "."); 
                 rebaja=rebaja.Replace(",", ".");
                 
-                SqlCommand da = new SqlCommand("insert into impuesto(desde,hasta,tasa,rebaja) values(@desde,@hasta,@tasa,@rebaja);", conexion);
-                da.Parameters.AddWithValue("@desde", desde);
-                da.Parameters.AddWithValue("@hasta", hasta);
-                da.Parameters.AddWithValue("@tasa", tasa);
-                da.Parameters.AddWithValue("@rebaja", rebaja);
+                SqlCommand comando = new SqlCommand("insert into impuesto(desde,hasta,tasa,rebaja) values(@desde,@hasta,@tasa,@rebaja);", conexion);
+                comando.Parameters.AddWithValue("@desde", desde);
+                comando.Parameters.AddWithValue("@hasta", hasta);
+                comando.Parameters.AddWithValue("@tasa", tasa);
+                comando.Parameters.AddWithValue("@rebaja", rebaja);
 
-                da.ExecuteNonQuery();
+                comando.ExecuteNonQuery();
                 estado = true;
             }
             catch (SqlException ex)
@@ -71,13 +71,13 @@ namespace GestionRemuneraciones
                 tasa=tasa.Replace(",", "."); 
                 rebaja=rebaja.Replace(",", ".");
                 
-                SqlCommand da = new SqlCommand("update impuesto set tasa=@tasa, rebaja=@rebaja where desde=@desde and hasta=@hasta", conexion);
-                da.Parameters.AddWithValue("@tasa", tasa);
-                da.Parameters.AddWithValue("@rebaja", rebaja);
-                da.Parameters.AddWithValue("@desde", desde);
-                da.Parameters.AddWithValue("@hasta", hasta);
+                SqlCommand comando = new SqlCommand("update impuesto set tasa=@tasa, rebaja=@rebaja where desde=@desde and hasta=@hasta", conexion);
+                comando.Parameters.AddWithValue("@tasa", tasa);
+                comando.Parameters.AddWithValue("@rebaja", rebaja);
+                comando.Parameters.AddWithValue("@desde", desde);
+                comando.Parameters.AddWithValue("@hasta", hasta);
                 
-                da.ExecuteNonQuery();
+                comando.ExecuteNonQuery();
                 estado = true;
             }
             catch (SqlException ex)

@@ -22,15 +22,15 @@ namespace GestionRemuneraciones
                 conexion.Open();
 
 
-                SqlCommand da = new SqlCommand("insert into licencia(cod_empleado,tipo_licencia,fecha_inicio,fecha_termino,dias,fecha_ingreso) values(@cod_empleado,@tipo_licencia,@inicio,@termino,@dias,@ingreso);", conexion);
-                da.Parameters.AddWithValue("@cod_empleado", cod_empleado);
-                da.Parameters.AddWithValue("@tipo_licencia", tipo_lic);
-                da.Parameters.AddWithValue("@inicio", inicio);
-                da.Parameters.AddWithValue("@termino", termino);
-                da.Parameters.AddWithValue("@dias", dias);
-                da.Parameters.AddWithValue("@ingreso", ingreso);
+                SqlCommand comando = new SqlCommand("insert into licencia(cod_empleado,tipo_licencia,fecha_inicio,fecha_termino,dias,fecha_ingreso) values(@cod_empleado,@tipo_licencia,@inicio,@termino,@dias,@ingreso);", conexion);
+                comando.Parameters.AddWithValue("@cod_empleado", cod_empleado);
+                comando.Parameters.AddWithValue("@tipo_licencia", tipo_lic);
+                comando.Parameters.AddWithValue("@inicio", inicio);
+                comando.Parameters.AddWithValue("@termino", termino);
+                comando.Parameters.AddWithValue("@dias", dias);
+                comando.Parameters.AddWithValue("@ingreso", ingreso);
 
-                da.ExecuteNonQuery();
+                comando.ExecuteNonQuery();
                 conexion.Close();
                 
                 InsertaLicenciaAusencia(cod_empleado, inicio, termino, dias, ingreso);
@@ -71,26 +71,26 @@ namespace GestionRemuneraciones
 
                 conexion.Open();
 
-                SqlCommand da = new SqlCommand("delete from licencia where cod_empleado=@cod_empleado and tipo_licencia=@tipo_licencia and fecha_inicio=@inicio and fecha_termino=@termino and dias=@dias and fecha_ingreso=@ingreso;", conexion);
-                da.Parameters.AddWithValue("@cod_empleado", cod_empleado);
-                da.Parameters.AddWithValue("@tipo_licencia", tipo_licencia);
-                da.Parameters.AddWithValue("@inicio", inicio);
-                da.Parameters.AddWithValue("@termino", termino);
-                da.Parameters.AddWithValue("@dias", dias);
-                da.Parameters.AddWithValue("@ingreso", ingreso);
+                SqlCommand comando = new SqlCommand("delete from licencia where cod_empleado=@cod_empleado and tipo_licencia=@tipo_licencia and fecha_inicio=@inicio and fecha_termino=@termino and dias=@dias and fecha_ingreso=@ingreso;", conexion);
+                comando.Parameters.AddWithValue("@cod_empleado", cod_empleado);
+                comando.Parameters.AddWithValue("@tipo_licencia", tipo_licencia);
+                comando.Parameters.AddWithValue("@inicio", inicio);
+                comando.Parameters.AddWithValue("@termino", termino);
+                comando.Parameters.AddWithValue("@dias", dias);
+                comando.Parameters.AddWithValue("@ingreso", ingreso);
 
 
-                da.ExecuteNonQuery();
+                comando.ExecuteNonQuery();
                 conexion.Close();
                 
                 EliminaLicenciaAusencia(cod_empleado, ingreso);
 
                 // Las ausencias y movimientos no dicen de qué licencia son: se vuelven a agregar los de las otras licencias con la misma fecha de ingreso
                 DataTable otras = new DataTable();
-                da = new SqlCommand("select convert(varchar,fecha_inicio,105), convert(varchar,fecha_termino,105), dias from licencia where cod_empleado=@cod_empleado and fecha_ingreso=@ingreso;", conexion);
-                da.Parameters.AddWithValue("@cod_empleado", cod_empleado);
-                da.Parameters.AddWithValue("@ingreso", ingreso);
-                new SqlDataAdapter(da).Fill(otras);
+                comando = new SqlCommand("select convert(varchar,fecha_inicio,105), convert(varchar,fecha_termino,105), dias from licencia where cod_empleado=@cod_empleado and fecha_ingreso=@ingreso;", conexion);
+                comando.Parameters.AddWithValue("@cod_empleado", cod_empleado);
+                comando.Parameters.AddWithValue("@ingreso", ingreso);
+                new SqlDataAdapter(comando).Fill(otras);
                 foreach (DataRow otra in otras.Rows)
                     InsertaLicenciaAusencia(cod_empleado, otra[0].ToString(), otra[1].ToString(), otra[2].ToString(), ingreso);
                 
@@ -140,14 +140,14 @@ namespace GestionRemuneraciones
                 {
                     conexion.Open();
 
-                    SqlCommand da = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values("+
+                    SqlCommand comando = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values("+
                             cod_empleado + "," + dias + "," + TInicio.Year +"," + TInicio.Month + ",'L','" + Ingreso + "')", conexion);
-                    da.ExecuteNonQuery();
+                    comando.ExecuteNonQuery();
                     conexion.Close();
                     conexion.Open();
-                    da = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values(" +
+                    comando = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values(" +
                             cod_empleado + "," + TInicio.Year + "," + TInicio.Month + ",3,'" + TInicio + "','" + TTermino + "','" + Ingreso + "')", conexion);
-                    da.ExecuteNonQuery();
+                    comando.ExecuteNonQuery();
                     conexion.Close();
                 }
                         /**
@@ -163,15 +163,15 @@ namespace GestionRemuneraciones
 
                         conexion.Open();
 
-                        SqlCommand da = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values("+
+                        SqlCommand comando = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values("+
                             cod_empleado+","+intDias+","+Ingreso.Year+","+Ingreso.Month+",'L','"+Ingreso+"')", conexion);
 
-                        da.ExecuteNonQuery();
+                        comando.ExecuteNonQuery();
                         conexion.Close();
                         conexion.Open();
-                        da = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values("+
+                        comando = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values("+
                             cod_empleado+","+Ingreso.Year+","+Ingreso.Month+",3,'"+new DiasMes().GetFirstDayOfMonth(Ingreso)+"','"+new DiasMes().GetFirstDayOfMonth(Ingreso).AddDays(intDias-1)+"','"+Ingreso+"')", conexion);
-                        da.ExecuteNonQuery();
+                        comando.ExecuteNonQuery();
                         conexion.Close();
 
                         intDias -= fecha_diferencia;
@@ -188,17 +188,17 @@ namespace GestionRemuneraciones
                         conexion.Open();
                         
 
-                        SqlCommand da = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values("+
+                        SqlCommand comando = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values("+
                             cod_empleado+","+fecha_diferencia+","+Ingreso.Year+","+Ingreso.Month+",'L','"+Ingreso+"')",conexion);
 
-                        da.ExecuteNonQuery();
+                        comando.ExecuteNonQuery();
                         conexion.Close();
                         conexion.Open();
-                        da = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values("+
+                        comando = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values("+
                             cod_empleado+","+Ingreso.Year+","+Ingreso.Month+",3,'"+new DiasMes().GetFirstDayOfMonth(Ingreso)+"','"+new DiasMes().GetFirstDayOfMonth(Ingreso).AddDays(fecha_diferencia-1)+
                             "','"+Ingreso+"')", conexion);
 
-                        da.ExecuteNonQuery();
+                        comando.ExecuteNonQuery();
                         conexion.Close();
 
                         intDias -= fecha_diferencia;
@@ -223,14 +223,14 @@ namespace GestionRemuneraciones
 
                         conexion.Open();
 
-                        SqlCommand da = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values(" +
+                        SqlCommand comando = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values(" +
                                 cod_empleado + "," + fecha_diferencia + "," + datetime.Year + "," + datetime.Month + ",'L','" + Ingreso + "')", conexion);
-                        da.ExecuteNonQuery();
+                        comando.ExecuteNonQuery();
                         conexion.Close();
                         conexion.Open();
-                        da = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values("+
+                        comando = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values("+
                             cod_empleado+","+datetime.Year+","+datetime.Month+",3,'"+new DiasMes().GetFirstDayOfMonth(datetime)+"','"+new DiasMes().GetFirstDayOfMonth(datetime).AddDays(fecha_diferencia-1)+"','"+Ingreso+"')", conexion);
-                        da.ExecuteNonQuery();
+                        comando.ExecuteNonQuery();
                         conexion.Close();
 
                         intDias -= fecha_diferencia;
@@ -253,17 +253,17 @@ namespace GestionRemuneraciones
 
                         conexion.Open();
                         
-                        SqlCommand da = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values(" +
+                        SqlCommand comando = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values(" +
                                     cod_empleado + "," + intDias + "," + datetime.Year +
                                     "," + datetime.Month + ",'L','" + Ingreso + "')", conexion);
 
-                        da.ExecuteNonQuery();
+                        comando.ExecuteNonQuery();
                         conexion.Close();
 
                         conexion.Open();
-                        da = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values("+
+                        comando = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values("+
                             cod_empleado+","+datetime.Year+","+datetime.Month+",3,'"+new DiasMes().GetFirstDayOfMonth(datetime)+"','"+new DiasMes().GetFirstDayOfMonth(datetime).AddDays(intDias-1)+"','"+Ingreso+"')", conexion);
-                        da.ExecuteNonQuery();
+                        comando.ExecuteNonQuery();
                         conexion.Close();
 
                         intDias -= fecha_diferencia;
@@ -277,17 +277,17 @@ namespace GestionRemuneraciones
                         {
                             conexion.Open();
                             
-                            SqlCommand da = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values(" +
+                            SqlCommand comando = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values(" +
                                         cod_empleado + "," + intDias + "," + datetime.Year + "," +
                                         datetime.Month + ",'L','" + Ingreso + "')", conexion);
 
-                            da.ExecuteNonQuery();
+                            comando.ExecuteNonQuery();
                             conexion.Close();
 
                             conexion.Open();
-                            da = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values("+
+                            comando = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values("+
                             cod_empleado+","+datetime.Year+","+datetime.Month+",3,'"+new DiasMes().GetFirstDayOfMonth(datetime)+"','"+new DiasMes().GetFirstDayOfMonth(datetime).AddDays(intDias-1)+"','"+Ingreso+"')", conexion);
-                            da.ExecuteNonQuery();
+                            comando.ExecuteNonQuery();
                             conexion.Close();
 
                             intDias -= fecha_diferencia;
@@ -316,17 +316,17 @@ namespace GestionRemuneraciones
                     conexion.Open();
                     
 
-                    SqlCommand da = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values(" +
+                    SqlCommand comando = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values(" +
                             cod_empleado + "," + fecha_diferencia + "," + Ingreso.Year + "," +
                         Ingreso.Month + ",'L','" + Ingreso + "')", conexion);
 
-                    da.ExecuteNonQuery();
+                    comando.ExecuteNonQuery();
                     conexion.Close();
 
                     conexion.Open();
-                    da = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values("+
+                    comando = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values("+
                             cod_empleado+","+Ingreso.Year+","+Ingreso.Month+",3,'"+TInicio+"','"+TInicio.AddDays(fecha_diferencia-1)+"','"+Ingreso+"')", conexion);
-                    da.ExecuteNonQuery();
+                    comando.ExecuteNonQuery();
                     conexion.Close();
 
                     intDias -= fecha_diferencia;
@@ -359,18 +359,18 @@ namespace GestionRemuneraciones
                         conexion.Open();
                         
 
-                        da = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values(" +
+                        comando = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values(" +
                             cod_empleado + "," + fecha_diferencia + "," + datetime.Year + "," +
                         datetime.Month + ",'L','" + Ingreso + "')", conexion);
 
 
-                        da.ExecuteNonQuery();
+                        comando.ExecuteNonQuery();
                         conexion.Close();
 
                         conexion.Open();
-                        da = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values("+
+                        comando = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values("+
                             cod_empleado+","+datetime.Year+","+datetime.Month+",3,'"+new DiasMes().GetFirstDayOfMonth(datetime)+"','"+new DiasMes().GetFirstDayOfMonth(datetime).AddDays(fecha_diferencia-1)+"','"+Ingreso+"')", conexion);
-                        da.ExecuteNonQuery();
+                        comando.ExecuteNonQuery();
                         conexion.Close();
 
                         intDias -= fecha_diferencia;
@@ -386,17 +386,17 @@ namespace GestionRemuneraciones
                         
                         conexion.Open();
 
-                        da = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values(" +
+                        comando = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values(" +
                                     cod_empleado + "," + intDias + "," + datetime.Year +
                             "," + datetime.Month + ",'L','" + Ingreso + "')", conexion);
 
-                        da.ExecuteNonQuery();
+                        comando.ExecuteNonQuery();
                         conexion.Close();
 
                         conexion.Open();
-                        da = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values("+
+                        comando = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values("+
                             cod_empleado+","+datetime.Year+","+datetime.Month+",3,'"+new DiasMes().GetFirstDayOfMonth(datetime)+"','"+new DiasMes().GetFirstDayOfMonth(datetime).AddDays(intDias-1)+"','"+Ingreso+"')", conexion);
-                        da.ExecuteNonQuery();
+                        comando.ExecuteNonQuery();
                         conexion.Close();
 
                         intDias -= fecha_diferencia;
@@ -408,17 +408,17 @@ namespace GestionRemuneraciones
 
                             conexion.Open();
 
-                            da = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values(" +
+                            comando = new SqlCommand("insert into ausencia(cod_empleado,dias,agno,mes,tipo,fecha_ingreso) values(" +
                                         cod_empleado + "," + intDias + "," + datetime.Year + "," +
                             datetime.Month + ",'L','" + Ingreso + "')", conexion);
 
-                            da.ExecuteNonQuery();
+                            comando.ExecuteNonQuery();
                             conexion.Close();
 
                             conexion.Open();
-                            da = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values("+
+                            comando = new SqlCommand("insert into movimiento(cod_empleado,agno,mes,codigo_movimiento,fecha_inicio,fecha_fin,fecha_ingreso) values("+
                             cod_empleado+","+datetime.Year+","+datetime.Month+",3,'"+new DiasMes().GetFirstDayOfMonth(datetime)+"','"+new DiasMes().GetFirstDayOfMonth(datetime).AddDays(intDias-1)+"','"+Ingreso+"')", conexion);
-                            da.ExecuteNonQuery();
+                            comando.ExecuteNonQuery();
                             conexion.Close();
 
                             intDias -= fecha_diferencia;
@@ -449,22 +449,22 @@ namespace GestionRemuneraciones
             try
             {
                 conexion.Open();
-                SqlCommand da = new SqlCommand("delete from ausencia where cod_empleado=@cod_empleado" + 
+                SqlCommand comando = new SqlCommand("delete from ausencia where cod_empleado=@cod_empleado" + 
                                                 " and fecha_ingreso=@fecha_ingreso and tipo='L';", conexion);
-                da.Parameters.AddWithValue("@cod_empleado", cod_empleado);
-                da.Parameters.AddWithValue("@fecha_ingreso", fecha_ingreso);
+                comando.Parameters.AddWithValue("@cod_empleado", cod_empleado);
+                comando.Parameters.AddWithValue("@fecha_ingreso", fecha_ingreso);
  
-                da.ExecuteNonQuery();
+                comando.ExecuteNonQuery();
                 conexion.Close();
 
                 conexion.Open();
-                da = new SqlCommand("delete from movimiento where cod_empleado=@cod_empleado" + 
+                comando = new SqlCommand("delete from movimiento where cod_empleado=@cod_empleado" + 
                                                 " and fecha_ingreso=@fecha_ingreso and codigo_movimiento=3;", conexion);
-                da.Parameters.AddWithValue("@cod_empleado", cod_empleado);
-                da.Parameters.AddWithValue("@fecha_ingreso", fecha_ingreso);
+                comando.Parameters.AddWithValue("@cod_empleado", cod_empleado);
+                comando.Parameters.AddWithValue("@fecha_ingreso", fecha_ingreso);
 
  
-                da.ExecuteNonQuery();
+                comando.ExecuteNonQuery();
                 conexion.Close();
             }
             catch 

@@ -25,9 +25,9 @@ namespace GestionRemuneraciones
 
                         conexion.Open();
 
-                        SqlCommand da = new SqlCommand("delete from registro", conexion);
+                        SqlCommand comando = new SqlCommand("delete from registro", conexion);
 
-                        da.ExecuteNonQuery();
+                        comando.ExecuteNonQuery();
                         MessageBox.Show("El registro de actividades se ha limpiado automáticamente", "Registro Limpiado", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     }
                 }
@@ -57,9 +57,9 @@ namespace GestionRemuneraciones
 
                     conexion.Open();
 
-                    SqlCommand da = new SqlCommand("delete from registro", conexion);
+                    SqlCommand comando = new SqlCommand("delete from registro", conexion);
 
-                    da.ExecuteNonQuery();
+                    comando.ExecuteNonQuery();
                     estado = true;
                 }
                 catch
@@ -80,9 +80,9 @@ namespace GestionRemuneraciones
 
                     conexion.Open();
 
-                    SqlCommand da = new SqlCommand("delete from registro " + where, conexion);
+                    SqlCommand comando = new SqlCommand("delete from registro " + where, conexion);
 
-                    da.ExecuteNonQuery();
+                    comando.ExecuteNonQuery();
                     estado = true;
                 }
                 catch

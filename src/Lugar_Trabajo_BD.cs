@@ -422,7 +422,7 @@ namespace GestionRemuneraciones
 		finally
 		{
 		if (conexion!=null)
-			if (conexion != null) conexion.Close();
+			conexion.Close();
 		}
 	}
 	}
